@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.XR.iOS;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using System.Collections;

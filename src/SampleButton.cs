@@ -685,11 +685,11 @@ public class SampleButton : MonoBehaviour {
         }
         if (shSiblingIndex2 <= phSiblingIndex)
         {
-            transform.SetSiblingIndex(SampleButtonIndexChooser.Instance.GetSiblingIndex(planeData, careAboutHeadings: true) + 1);
+            transform.SetSiblingIndex(SampleButtonIndexChooser.Instance.GetSiblingIndex(planeData, activateHeading: true) + 1);
         }
         else
         {
-            transform.SetSiblingIndex(SampleButtonIndexChooser.Instance.GetSiblingIndex(planeData, careAboutHeadings: true));
+            transform.SetSiblingIndex(SampleButtonIndexChooser.Instance.GetSiblingIndex(planeData, activateHeading: true));
         }
         // change samplebutton heading status
         int newPhSiblingIndex = SampleButtonIndexChooser.Instance.GetSiblingIndex(planeData);

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Esri.ArcGISMapsSDK.Components;
-using Esri.ArcGISMapsSDK.Utils.GeoCoord;
-using Bentley.GeometryNET;
 
 /* THIS IF THE CODE THAT CHANGES WHERE THE SLOT GETS PUT IN THE SAMPLELIST HEIRARCHY */
 

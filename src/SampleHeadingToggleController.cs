@@ -1,9 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Esri.ArcGISMapsSDK.Utils.GeoCoord;
-using Esri.ArcGISMapsSDK.Components;
-using ArcGISMapsSDK;
-using Bentley.GeometryNET;
 
 
 /// <summary>

@@ -1,0 +1,231 @@
+// Part of a plain stand-in for the Unity engine, written for this project: the event system, UI
+// raycasts against the screen rectangles of the graphics, and pointer events.
+using System;
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+	public interface IEventSystemHandler { }
+	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+
+	public abstract class UIBehaviour : MonoBehaviour
+	{
+		protected virtual void Awake() { }
+		protected virtual void OnEnable() { }
+		protected virtual void Start() { }
+		protected virtual void OnDisable() { }
+		protected virtual void OnDestroy() { }
+		public virtual bool IsActive() => isActiveAndEnabled;
+		public bool IsDestroyed() => this == null;
+	}
+
+	public abstract class BaseRaycaster : UIBehaviour { }
+
+	public struct RaycastResult
+	{
+		public GameObject gameObject { get; set; }
+		public BaseRaycaster module;
+		public float distance;
+		public float index;
+		public int depth;
+		public int sortingLayer;
+		public int sortingOrder;
+		public Vector3 worldPosition;
+		public Vector3 worldNormal;
+		public Vector2 screenPosition;
+		public bool isValid => gameObject != null;
+		public void Clear() => this = default;
+		public override string ToString() => "Name: " + gameObject + "\nindex: " + index + "\ndepth: " + depth;
+	}
+
+	public class BaseEventData
+	{
+		readonly EventSystem eventSystem;
+		public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
+		public bool used { get; private set; }
+		public void Use() => used = true;
+		public void Reset() => used = false;
+		public GameObject selectedObject { get; set; }
+		protected EventSystem system => eventSystem;
+	}
+
+	public class PointerEventData : BaseEventData
+	{
+		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+		public Vector2 position { get; set; }
+		public Vector2 delta { get; set; }
+		public Vector2 pressPosition { get; set; }
+		public InputButton button { get; set; }
+		public int pointerId { get; set; } = -1;
+		public int clickCount { get; set; }
+		public float clickTime { get; set; }
+		public bool eligibleForClick { get; set; }
+		public GameObject pointerEnter { get; set; }
+		public GameObject pointerPress { get; set; }
+		public GameObject rawPointerPress { get; set; }
+		public RaycastResult pointerCurrentRaycast { get; set; }
+		public RaycastResult pointerPressRaycast { get; set; }
+	}
+
+	public class EventSystem : UIBehaviour
+	{
+		static readonly List<EventSystem> systems = new List<EventSystem>();
+		[NonSerialized] readonly Dictionary<PointerEventData.InputButton, PointerEventData> presses = new Dictionary<PointerEventData.InputButton, PointerEventData>();
+
+		public static EventSystem current
+		{
+			get
+			{
+				systems.RemoveAll(s => s == null);
+				return systems.Count > 0 ? systems[0] : null;
+			}
+			set
+			{
+				if (systems.Remove(value)) systems.Insert(0, value);
+			}
+		}
+
+		protected override void OnEnable()
+		{
+			base.OnEnable();
+			if (!systems.Contains(this)) systems.Add(this);
+		}
+
+		protected override void OnDisable()
+		{
+			systems.Remove(this);
+			base.OnDisable();
+		}
+
+		// Every active, enabled raycast-target graphic whose screen rectangle holds the position,
+		// topmost (drawn last: later in a depth-first walk of the scene) first.
+		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+		{
+			raycastResults.Clear();
+			var hits = new List<Graphic>();
+			foreach (GameObject root in Host.RootObjects) Collect(root.transform, eventData.position, true, hits);
+			for (int i = hits.Count - 1; i >= 0; i--)
+			{
+				raycastResults.Add(new RaycastResult
+				{
+					gameObject = hits[i].gameObject,
+					module = null,
+					distance = 0f,
+					index = raycastResults.Count,
+					depth = i,
+					screenPosition = eventData.position,
+					worldPosition = new Vector3(eventData.position.x, eventData.position.y, 0f),
+					worldNormal = -Vector3.forward,
+				});
+			}
+		}
+
+		static void Collect(Transform t, Vector2 point, bool raycastable, List<Graphic> hits)
+		{
+			GameObject go = t.gameObject;
+			if (!go.activeSelf) return;
+			foreach (Canvas canvas in go.GetComponents<Canvas>())
+				if (!canvas.enabled || canvas.renderMode == RenderMode.WorldSpace) return;
+			foreach (CanvasGroup group in go.GetComponents<CanvasGroup>())
+			{
+				if (!group.enabled) continue;
+				raycastable = group.blocksRaycasts && (raycastable || group.ignoreParentGroups);
+			}
+			Graphic g = go.GetComponent<Graphic>();
+			if (raycastable && g != null && g.enabled && g.raycastTarget && g.transform is RectTransform rt && Contains(rt, point))
+				hits.Add(g);
+			for (int i = 0; i < t.childCount; i++) Collect(t.GetChild(i), point, raycastable, hits);
+		}
+
+		static bool Contains(RectTransform rt, Vector2 p)
+		{
+			var corners = new Vector3[4];
+			rt.GetWorldCorners(corners);
+			float minX = Math.Min(Math.Min(corners[0].x, corners[1].x), Math.Min(corners[2].x, corners[3].x));
+			float maxX = Math.Max(Math.Max(corners[0].x, corners[1].x), Math.Max(corners[2].x, corners[3].x));
+			float minY = Math.Min(Math.Min(corners[0].y, corners[1].y), Math.Min(corners[2].y, corners[3].y));
+			float maxY = Math.Max(Math.Max(corners[0].y, corners[1].y), Math.Max(corners[2].y, corners[3].y));
+			return p.x >= minX && p.x <= maxX && p.y >= minY && p.y <= maxY;
+		}
+
+		// host: a mouse button went down at a screen position: IPointerDownHandler on the first object
+		// from the topmost graphic up that has one; that object (or the click handler above the graphic)
+		// is remembered as pressed. Returns the pressed object or null.
+		public GameObject PointerDown(Vector2 position, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
+		{
+			var data = new PointerEventData(this) { position = position, pressPosition = position, button = button, eligibleForClick = true };
+			var results = new List<RaycastResult>();
+			RaycastAll(data, results);
+			GameObject over = results.Count > 0 ? results[0].gameObject : null;
+			data.pointerCurrentRaycast = data.pointerPressRaycast = results.Count > 0 ? results[0] : default;
+			data.rawPointerPress = over;
+			data.pointerPress = ExecuteHierarchy<IPointerDownHandler>(over, h => h.OnPointerDown(data)) ?? HandlerAbove<IPointerClickHandler>(over);
+			presses[button] = data;
+			return data.pointerPress;
+		}
+
+		// host: the mouse button went up at a screen position: IPointerUpHandler on the pressed object,
+		// then IPointerClickHandler if the button was released over that same object.
+		public void PointerUp(Vector2 position, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
+		{
+			if (!presses.TryGetValue(button, out PointerEventData data)) return;
+			presses.Remove(button);
+			data.position = position;
+			var results = new List<RaycastResult>();
+			RaycastAll(data, results);
+			GameObject over = results.Count > 0 ? results[0].gameObject : null;
+			data.pointerCurrentRaycast = results.Count > 0 ? results[0] : default;
+			if (data.pointerPress == null) return;
+			Execute<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
+			if (data.eligibleForClick && data.pointerPress == HandlerAbove<IPointerClickHandler>(over))
+			{
+				data.clickCount = 1;
+				data.clickTime = Time.time;
+				Execute<IPointerClickHandler>(data.pointerPress, h => h.OnPointerClick(data));
+			}
+			data.pointerPress = null;
+			data.rawPointerPress = null;
+		}
+
+		// The handlers on an object: components implementing T that are active and enabled behaviours.
+		static List<T> Handlers<T>(GameObject go) where T : class, IEventSystemHandler
+		{
+			var list = new List<T>();
+			if (go == null) return list;
+			foreach (Component c in go.GetComponents<Component>())
+				if (c is T h && (!(c is Behaviour b) || b.isActiveAndEnabled)) list.Add(h);
+			return list;
+		}
+
+		static bool Execute<T>(GameObject go, Action<T> call) where T : class, IEventSystemHandler
+		{
+			List<T> handlers = Handlers<T>(go);
+			foreach (T h in handlers)
+			{
+				try { call(h); }
+				catch (Exception e) { Host.Report(e); }
+			}
+			return handlers.Count > 0;
+		}
+
+		static GameObject HandlerAbove<T>(GameObject go) where T : class, IEventSystemHandler
+		{
+			for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+				if (Handlers<T>(t.gameObject).Count > 0) return t.gameObject;
+			return null;
+		}
+
+		static GameObject ExecuteHierarchy<T>(GameObject go, Action<T> call) where T : class, IEventSystemHandler
+		{
+			GameObject target = HandlerAbove<T>(go);
+			if (target != null) Execute(target, call);
+			return target;
+		}
+	}
+}
