@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One start of the player in a data folder of its own, with the actions a user types and what
+/// the screen shows. Site makes a small .kmz: a 20 m square dipping 30° to the east.
+/// </summary>
+public sealed class Session : IDisposable
+{
+	public readonly string Folder = Path.Combine(Path.GetTempPath(), "outcrop-" + Guid.NewGuid().ToString("N"));
+	public readonly StringWriter Output = new StringWriter();
+	public readonly Player Player;
+
+	public Session(params string[] dataFiles)
+	{
+		Directory.CreateDirectory(Folder);
+		foreach (string f in dataFiles) File.WriteAllText(Path.Combine(Folder, f), "<GeoVis3DData />");
+		Player = new Player(Folder, Output);
+	}
+
+	public void Do(params string[] actions)
+	{
+		foreach (string a in actions) Player.Do(a);
+	}
+
+	public string Screen()
+	{
+		int start = Output.GetStringBuilder().Length;
+		Player.Do("screen");
+		return Output.ToString().Substring(start);
+	}
+
+	public void Import(string kmz) => Do("press Import", "type FileName " + kmz, "press OK", "wait 3");
+
+	public GameObject Find(string name) => Player.Find(name);
+
+	// Where a point of the scene is on the screen, for a click.
+	public static string At(Vector3 world)
+	{
+		Vector3 p = Camera.main.WorldToScreenPoint(world);
+		return Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
+	}
+
+	public string Site(string name = "site")
+	{
+		float t = Mathf.Tan(30f * Mathf.Deg2Rad);
+		var positions = new StringBuilder();
+		foreach (var (x, y) in new[] { (-10, -10), (10, -10), (10, 10), (-10, 10) })
+			positions.Append(FormattableString.Invariant($"{x} {y} {-t * x} "));
+		string dae = "<?xml version=\"1.0\"?><COLLADA xmlns=\"http://www.collada.org/2005/11/COLLADASchema\" version=\"1.4.1\">"
+			+ "<asset><unit meter=\"1\"/><up_axis>Z_UP</up_axis></asset><library_geometries><geometry id=\"g\" name=\"slope\"><mesh>"
+			+ "<source id=\"p\"><float_array id=\"pa\" count=\"12\">" + positions + "</float_array><technique_common>"
+			+ "<accessor source=\"#pa\" count=\"4\" stride=\"3\"><param name=\"X\" type=\"float\"/><param name=\"Y\" type=\"float\"/>"
+			+ "<param name=\"Z\" type=\"float\"/></accessor></technique_common></source><vertices id=\"v\"><input semantic=\"POSITION\" source=\"#p\"/></vertices>"
+			+ "<triangles count=\"2\"><input semantic=\"VERTEX\" source=\"#v\" offset=\"0\"/><p>0 1 2 0 2 3</p></triangles></mesh></geometry></library_geometries>"
+			+ "<library_visual_scenes><visual_scene id=\"s\"><node id=\"n\"><instance_geometry url=\"#g\"/></node></visual_scene></library_visual_scenes>"
+			+ "<scene><instance_visual_scene url=\"#s\"/></scene></COLLADA>";
+		string kml = "<?xml version=\"1.0\"?><kml xmlns=\"http://earth.google.com/kml/2.1\"><Placemark><Model><altitudeMode>relativeToGround</altitudeMode>"
+			+ "<Location><longitude>151.2</longitude><latitude>-33.9</latitude><altitude>12.5</altitude></Location></Model></Placemark></kml>";
+		string path = Path.Combine(Folder, name + ".kmz");
+		using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
+		{
+			Entry(zip, "model.dae", Encoding.UTF8.GetBytes(dae));
+			Entry(zip, "doc.kml", Encoding.UTF8.GetBytes(kml));
+			Entry(zip, "model.jpg", Png);
+		}
+		return path;
+	}
+
+	static void Entry(ZipArchive zip, string name, byte[] data)
+	{
+		using Stream s = zip.CreateEntry(name).Open();
+		s.Write(data, 0, data.Length);
+	}
+
+	// A 1×1 grey PNG.
+	public static readonly byte[] Png = Convert.FromBase64String(
+		"iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGNoaGgAAAMEAYFL09IQAAAAAElFTkSuQmCC");
+
+	public void Dispose()
+	{
+		try { Directory.Delete(Folder, true); } catch (IOException) { }
+	}
+}
