@@ -30,7 +30,8 @@ public class Player
 		Host.BeginLoad();
 		Scene.Build();
 		Host.EndLoad();
-		Frames(2);
+		// The first second of a start: the scene comes up before a user can act.
+		Frames(30);
 	}
 
 	public bool Quitted => Host.quitRequested;
@@ -303,9 +304,11 @@ public class Player
 		return path;
 	}
 
-	// NAME, a path (from a root or below Canvas/UIOverlay) and NAME#K for the K-th active one.
+	// NAME, a path (from a root or below Canvas/UIOverlay), NAME#K for the K-th active one, and
+	// NAME#K/child/path below it.
 	public GameObject Find(string name)
 	{
+		string original = name;
 		int k = 1, hash = name.LastIndexOf('#');
 		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out int number))
 		{
@@ -315,6 +318,13 @@ public class Player
 		List<GameObject> all = All().Where(g => g.name == name || PathOf(g) == name || PathOf(g) == Overlay + name).ToList();
 		List<GameObject> active = all.Where(g => g.activeInHierarchy).ToList();
 		List<GameObject> list = active.Count > 0 ? active : all;
+		if (list.Count == 0 && original.Contains('/'))
+		{
+			// NAME#K/child/path: a child of the object that NAME#K names.
+			int slash = original.IndexOf('/');
+			Transform child = Find(original.Substring(0, slash))?.transform.Find(original.Substring(slash + 1));
+			return child != null ? child.gameObject : null;
+		}
 		return k >= 1 && k <= list.Count ? list[k - 1] : null;
 	}
 
@@ -348,7 +358,9 @@ public class Player
 				{
 					var parts = new[] { sample.typeText, sample.nameText, sample.dipText, sample.dipDirectionText }.Select(x => x != null ? x.text.Trim() : "").Where(x => x.Length > 0);
 					Toggle own = child.GetComponent<Toggle>();
-					output.WriteLine("  - " + string.Join(" ", parts) + (sample.onOffToggle != null && sample.onOffToggle.isOn ? " [on]" : " [off]") + (own != null && own.isOn ? " (selected)" : ""));
+					bool circle = sample.greatCircleToggle != null && sample.greatCircleToggle.isOn && sample.greatCircleToggle.gameObject.activeInHierarchy;
+					output.WriteLine("  - " + string.Join(" ", parts) + (sample.onOffToggle != null && sample.onOffToggle.isOn ? " [on]" : " [off]")
+						+ (circle ? " (circle)" : "") + (own != null && own.isOn ? " (selected)" : ""));
 				}
 			}
 		}

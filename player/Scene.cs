@@ -288,7 +288,7 @@ public static class Scene
 		quitButtons.SetActive(false);
 
 		GameObject settingsButtons = Rect("SettingsButtons", group, 0, 0, 200, 240).gameObject;
-		SettingsMenu settings = settingsButtons.AddComponent<SettingsMenu>();
+		SettingsMenu settings = managers.AddComponent<SettingsMenu>();
 		Transform s = settingsButtons.transform;
 		settings.displayStereoNetToggle = Tgl("DisplayStereoNet", s, true, 0, 225);
 		settings.displayInstructionsToggle = Tgl("DisplayInstructions", s, false, 100, 225);
@@ -736,7 +736,8 @@ public static class Scene
 	{
 		GameObject root = new GameObject(name);
 		root.AddComponent<PlaneData>().SampleElementPrefab = sampleElement;
-		if (mesh != null) MeshObject("Shape", root.transform, mesh, RayCasts, true);
+		// The shape stands a little off the surface, along the marker's −Z (the surface normal).
+		if (mesh != null) MeshObject("Shape", root.transform, mesh, RayCasts, true).transform.localPosition = new Vector3(0f, 0f, -0.01f);
 		return root;
 	}
 

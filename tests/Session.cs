@@ -41,24 +41,43 @@ public sealed class Session : IDisposable
 	public GameObject Find(string name) => Player.Find(name);
 
 	// Where a point of the scene is on the screen, for a click.
-	public static string At(Vector3 world)
+	public static string At(Vector3 world) => Pixel(Camera.main.WorldToScreenPoint(world));
+
+	// A UI object's position is already in screen pixels.
+	public static string Pixel(Vector3 p) => Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
+
+	// The square spans x and y from -10 to 10 (east, north) and dips 30° east; a ridge instead
+	// dips 30° west on the west half and 30° east on the east half, with its crest along x = 0.
+	// The screen point over the model at a fraction of its half-width east and half-length north
+	// of its centre (from -1 to 1), found by a ray from above.
+	public static string OnModel(float east, float north)
 	{
-		Vector3 p = Camera.main.WorldToScreenPoint(world);
-		return Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
+		Bounds b = GameObject.Find("ImportedColladaScene").GetComponentInChildren<MeshRenderer>().bounds;
+		var above = new Vector3(b.center.x - east * b.extents.x, 100f, b.center.z - north * b.extents.z);
+		Physics.Raycast(new Ray(above, Vector3.down), out RaycastHit hit, 200f, 1 << LayerMask.NameToLayer("Model"));
+		return At(hit.point);
 	}
 
-	public string Site(string name = "site")
+	public static PlaneData[] Samples() => UnityEngine.Object.FindObjectOfType<SampleOrder>().GetComponentsInChildren<PlaneData>(true);
+
+	public string Site(string name = "site", bool ridge = false)
 	{
 		float t = Mathf.Tan(30f * Mathf.Deg2Rad);
+		int[] xs = ridge ? new[] { -10, 0, 10 } : new[] { -10, 10 };
 		var positions = new StringBuilder();
-		foreach (var (x, y) in new[] { (-10, -10), (10, -10), (10, 10), (-10, 10) })
-			positions.Append(FormattableString.Invariant($"{x} {y} {-t * x} "));
+		var triangles = new StringBuilder();
+		for (int i = 0; i < xs.Length; i++)
+		{
+			float z = ridge ? -t * Mathf.Abs(xs[i]) : -t * xs[i];
+			positions.Append(FormattableString.Invariant($"{xs[i]} -10 {z} {xs[i]} 10 {z} "));
+			if (i > 0) triangles.Append($"{2 * i - 2} {2 * i} {2 * i + 1} {2 * i - 2} {2 * i + 1} {2 * i - 1} ");
+		}
 		string dae = "<?xml version=\"1.0\"?><COLLADA xmlns=\"http://www.collada.org/2005/11/COLLADASchema\" version=\"1.4.1\">"
 			+ "<asset><unit meter=\"1\"/><up_axis>Z_UP</up_axis></asset><library_geometries><geometry id=\"g\" name=\"slope\"><mesh>"
-			+ "<source id=\"p\"><float_array id=\"pa\" count=\"12\">" + positions + "</float_array><technique_common>"
-			+ "<accessor source=\"#pa\" count=\"4\" stride=\"3\"><param name=\"X\" type=\"float\"/><param name=\"Y\" type=\"float\"/>"
+			+ "<source id=\"p\"><float_array id=\"pa\" count=\"" + 6 * xs.Length + "\">" + positions + "</float_array><technique_common>"
+			+ "<accessor source=\"#pa\" count=\"" + 2 * xs.Length + "\" stride=\"3\"><param name=\"X\" type=\"float\"/><param name=\"Y\" type=\"float\"/>"
 			+ "<param name=\"Z\" type=\"float\"/></accessor></technique_common></source><vertices id=\"v\"><input semantic=\"POSITION\" source=\"#p\"/></vertices>"
-			+ "<triangles count=\"2\"><input semantic=\"VERTEX\" source=\"#v\" offset=\"0\"/><p>0 1 2 0 2 3</p></triangles></mesh></geometry></library_geometries>"
+			+ "<triangles count=\"" + 2 * (xs.Length - 1) + "\"><input semantic=\"VERTEX\" source=\"#v\" offset=\"0\"/><p>" + triangles + "</p></triangles></mesh></geometry></library_geometries>"
 			+ "<library_visual_scenes><visual_scene id=\"s\"><node id=\"n\"><instance_geometry url=\"#g\"/></node></visual_scene></library_visual_scenes>"
 			+ "<scene><instance_visual_scene url=\"#s\"/></scene></COLLADA>";
 		string kml = "<?xml version=\"1.0\"?><kml xmlns=\"http://earth.google.com/kml/2.1\"><Placemark><Model><altitudeMode>relativeToGround</altitudeMode>"

@@ -12,7 +12,9 @@ namespace UnityEngine
 	{
 		[NonSerialized] Transform parentValue;
 		[NonSerialized] internal readonly List<Transform> children = new List<Transform>();
-		Vector3 localPositionValue;
+		// A RectTransform keeps its anchored position instead, so it stays put against its
+		// parent's anchors when it moves to another parent.
+		internal Vector3 localPositionValue;
 		Quaternion localRotationValue = Quaternion.identity;
 		Vector3 localScaleValue = Vector3.one;
 
@@ -116,7 +118,8 @@ namespace UnityEngine
 			return t;
 		}
 
-		public Vector3 localPosition { get => localPositionValue; set => localPositionValue = value; }
+		public Vector3 localPosition { get => LocalPosition; set => LocalPosition = value; }
+		internal virtual Vector3 LocalPosition { get => localPositionValue; set => localPositionValue = value; }
 		public Quaternion localRotation { get => localRotationValue; set => localRotationValue = value.normalized; }
 		public Vector3 localScale { get => localScaleValue; set => localScaleValue = value; }
 		public Vector3 localEulerAngles { get => localRotationValue.eulerAngles; set => localRotation = Quaternion.Euler(value); }
@@ -125,7 +128,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				Matrix4x4 local = Matrix4x4.TRS(localPositionValue, localRotationValue, localScaleValue);
+				Matrix4x4 local = Matrix4x4.TRS(LocalPosition, localRotationValue, localScaleValue);
 				return parentValue != null ? parentValue.localToWorldMatrix * local : local;
 			}
 		}
@@ -134,8 +137,8 @@ namespace UnityEngine
 
 		public Vector3 position
 		{
-			get => parentValue != null ? parentValue.localToWorldMatrix.MultiplyPoint3x4(localPositionValue) : localPositionValue;
-			set => localPositionValue = parentValue != null ? parentValue.worldToLocalMatrix.MultiplyPoint3x4(value) : value;
+			get => parentValue != null ? parentValue.localToWorldMatrix.MultiplyPoint3x4(LocalPosition) : LocalPosition;
+			set => LocalPosition = parentValue != null ? parentValue.worldToLocalMatrix.MultiplyPoint3x4(value) : value;
 		}
 
 		public Quaternion rotation
@@ -242,20 +245,17 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector2 anchoredPosition
+		// localPositionValue holds the anchored position (x, y) and the local z.
+		internal override Vector3 LocalPosition
 		{
-			get => (Vector2)localPosition - AnchorReference;
-			set
-			{
-				Vector2 p = value + AnchorReference;
-				localPosition = new Vector3(p.x, p.y, localPosition.z);
-			}
+			get { Vector2 p = (Vector2)localPositionValue + AnchorReference; return new Vector3(p.x, p.y, localPositionValue.z); }
+			set { Vector2 a = (Vector2)value - AnchorReference; localPositionValue = new Vector3(a.x, a.y, value.z); }
 		}
 
-		public Vector3 anchoredPosition3D
+		public Vector2 anchoredPosition
 		{
-			get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-			set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
+			get => localPositionValue;
+			set => localPositionValue = new Vector3(value.x, value.y, localPositionValue.z);
 		}
 
 		public Vector2 sizeDelta { get => sizeDeltaValue; set => sizeDeltaValue = value; }
@@ -273,15 +273,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-		{
-			Rect p = ParentRect;
-			if (axis == Axis.Horizontal) sizeDeltaValue.x = size - p.width * (anchorMaxValue.x - anchorMinValue.x);
-			else sizeDeltaValue.y = size - p.height * (anchorMaxValue.y - anchorMinValue.y);
-		}
-
-		public enum Axis { Horizontal, Vertical }
-
 		// Bottom left, top left, top right, bottom right, in world space (screen pixels for the UI).
 		public void GetWorldCorners(Vector3[] corners)
 		{
@@ -291,15 +282,6 @@ namespace UnityEngine
 			corners[1] = m.MultiplyPoint3x4(new Vector3(r.xMin, r.yMax, 0f));
 			corners[2] = m.MultiplyPoint3x4(new Vector3(r.xMax, r.yMax, 0f));
 			corners[3] = m.MultiplyPoint3x4(new Vector3(r.xMax, r.yMin, 0f));
-		}
-
-		public void GetLocalCorners(Vector3[] corners)
-		{
-			Rect r = rect;
-			corners[0] = new Vector3(r.xMin, r.yMin, 0f);
-			corners[1] = new Vector3(r.xMin, r.yMax, 0f);
-			corners[2] = new Vector3(r.xMax, r.yMax, 0f);
-			corners[3] = new Vector3(r.xMax, r.yMin, 0f);
 		}
 	}
 }
