@@ -143,28 +143,33 @@ public static class Scene
 		GameObject changePanel = Panel("ChangeSamplePanel", right, 5, 275, 160, 18).gameObject;
 		Button changeButton = Btn("ChangeButton", changePanel.transform, "Change", rayCaster.ChangeSampleButton, 0, 0);
 		changeButton.interactable = false;
+		// Rotate selected (usable while a plane of best fit is selected) shows the rotate and move
+		// buttons, each turning or moving the plane while it is held.
 		GameObject rotatePanel = Panel("RotatePBFPanel", right, 5, 255, 160, 18).gameObject;
-		Button rotateButton = null;
+		Button rotateButton = Btn("RotateSelected", rotatePanel.transform, "Rotate selected", null, 0, 0, 80, 18);
+		rotateButton.interactable = false;
+		GameObject rotateControls = Panel("RotateControls", ui, 120, 40, 160, 40).gameObject;
+		rotateButton.onClick.AddPersistentListener(rotateControls.SetActive, true);
+		Btn("Done", rotateControls.transform, "Done", null, 50, 0, 60, 10).onClick.AddPersistentListener(rotateControls.SetActive, false);
 		string[] axes = { "Z", "Y", "X" };
 		for (int i = 0; i < 12; i++)
 		{
 			bool rotating = i < 6;
 			int direction = i % 2 == 0 ? 1 : -1;
 			string name = (rotating ? "Rotate" : "Move") + axes[(i / 2) % 3] + (direction > 0 ? "+" : "-");
-			Button b = Btn(name, rotatePanel.transform, name, null, (i % 6) * 26, rotating ? 9 : 0, 24, 9);
+			Button b = Btn(name, rotateControls.transform, name, null, (i % 6) * 26, rotating ? 28 : 16, 24, 10);
 			RotateButtonPressed pressed = b.gameObject.AddComponent<RotateButtonPressed>();
 			pressed.rotating = rotating;
 			pressed.direction = direction;
 			pressed.xyz = (i / 2) % 3;
 			pressed.rayCaster = rayCaster;
-			b.interactable = false;
-			rotateButton = rotateButton ?? b;
 		}
 		GameObject rotateAxis = MeshObject("RotateAxis", null, Box(0.02f, 0.5f, 0.02f), 0, false);
 		rotateAxis.SetActive(false);
-		RotateBFP rotateBfp = rotatePanel.AddComponent<RotateBFP>();
+		RotateBFP rotateBfp = rotateControls.AddComponent<RotateBFP>();
 		rotateBfp.axis = rotateAxis;
 		rotateBfp.rayCaster = rayCaster;
+		rotateControls.SetActive(false);
 		rotatePanel.SetActive(false);
 		GameObject createBfcPanel = Panel("CreateBFCPanel", right, 5, 275, 160, 18).gameObject;
 		Button createBfc = Btn("CreateBFC", createBfcPanel.transform, "Create", null, 0, 0);
@@ -339,10 +344,14 @@ public static class Scene
 		deleteController.fileDialog = dialog;
 
 		// The prefabs the scripts instantiate.
-		GameObject lineSegment = Prefab(LineSegment("LineSegment"));
-		GameObject netPoint = Prefab(StereoNetPrefab("StereoNetPoint", true, lineSegment, toggleController));
-		GameObject netPlane = Prefab(StereoNetPrefab("StereoNetPlane", true, lineSegment, toggleController));
-		GameObject netLine = Prefab(StereoNetPrefab("StereoNetLine", false, lineSegment, toggleController));
+		GameObject circleSegment = Prefab(CircleSegment("CircleSegment"));
+		GameObject netPoint = Prefab(StereoNetPrefab("StereoNetPoint", true, circleSegment, toggleController));
+		GameObject netPlane = Prefab(StereoNetPrefab("StereoNetPlane", true, circleSegment, toggleController));
+		GameObject netLine = Prefab(StereoNetPrefab("StereoNetLine", false, circleSegment, toggleController));
+		// A multi-line's piece: child 0 the shape, one unit long along +Z, scaled to its length; it
+		// goes on the RayCasts layer when the line is finished (MultiLineController.DrawLine).
+		GameObject lineSegment = Prefab(Obj("LineSegment", null));
+		MeshObject("Shape", lineSegment.transform, Box(0.004f, 0.004f, 1f), 0, true);
 		GameObject sampleElement = Prefab(SampleElement(netPoint, netPlane, netLine, stereoNet));
 		GameObject node = Prefab(MeshObject("Node", null, Box(0.04f, 0.04f, 0.04f), RayCasts, false));
 		node.AddComponent<DummyPBFNodeScript>();
@@ -351,7 +360,10 @@ public static class Scene
 		GameObject lineation = Prefab(Marker("Lineation", sampleElement, Box(0.02f, 0.02f, 1f)));
 		GameObject hotspot = Prefab(Marker("Hotspot", sampleElement, Quad(0.1f, 0.1f)));
 		GameObject bestFitCircle = Prefab(Marker("BestFitCircle", sampleElement, null));
+		// Finished lines' segments sit under it with twenty times the drawing thickness
+		// (MultiLineController's maxThickness against minThickness).
 		GameObject multiLine = Prefab(Marker("MultiLine", sampleElement, null));
+		multiLine.transform.localScale = new Vector3(0.05f, 0.05f, 0.05f);
 		GameObject textAnnotation = Prefab(TextAnnotation(sampleElement));
 		GameObject ruler = Prefab(Ruler(sampleElement));
 		GameObject quad = Prefab(MeshObject("PlaneOfBestFitQuad", null, Quad(1f, 1f), 0, false));
@@ -722,7 +734,7 @@ public static class Scene
 	}
 
 	// A stereonet great circle's piece: one unit long from its pivot, stretched by its x scale.
-	static GameObject LineSegment(string name)
+	static GameObject CircleSegment(string name)
 	{
 		Image image = Image(name, null, 0, 0, 1, 1);
 		RectTransform r = image.rectTransform;

@@ -9,7 +9,7 @@ public class SamplingTests
 	static Session Imported(bool ridge = false)
 	{
 		var s = new Session();
-		s.Import(s.Site(ridge: ridge));
+		s.Import(s.Site(shape: ridge ? "ridge" : "east"));
 		return s;
 	}
 

@@ -46,8 +46,6 @@ public sealed class Session : IDisposable
 	// A UI object's position is already in screen pixels.
 	public static string Pixel(Vector3 p) => Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
 
-	// The square spans x and y from -10 to 10 (east, north) and dips 30° east; a ridge instead
-	// dips 30° west on the west half and 30° east on the east half, with its crest along x = 0.
 	// The screen point over the model at a fraction of its half-width east and half-length north
 	// of its centre (from -1 to 1), found by a ray from above.
 	public static string OnModel(float east, float north)
@@ -60,24 +58,29 @@ public sealed class Session : IDisposable
 
 	public static PlaneData[] Samples() => UnityEngine.Object.FindObjectOfType<SampleOrder>().GetComponentsInChildren<PlaneData>(true);
 
-	public string Site(string name = "site", bool ridge = false)
+	// A 20 m square over x and y from -10 to 10 (east, north), as a 3×3 grid: "east" dips 30° east,
+	// "north" 30° north; "ridge" dips 30° west and east either side of a crest along x = 0, "fold"
+	// 30° south and north either side of a crest along y = 0.
+	public string Site(string name = "site", string shape = "east")
 	{
 		float t = Mathf.Tan(30f * Mathf.Deg2Rad);
-		int[] xs = ridge ? new[] { -10, 0, 10 } : new[] { -10, 10 };
 		var positions = new StringBuilder();
 		var triangles = new StringBuilder();
-		for (int i = 0; i < xs.Length; i++)
-		{
-			float z = ridge ? -t * Mathf.Abs(xs[i]) : -t * xs[i];
-			positions.Append(FormattableString.Invariant($"{xs[i]} -10 {z} {xs[i]} 10 {z} "));
-			if (i > 0) triangles.Append($"{2 * i - 2} {2 * i} {2 * i + 1} {2 * i - 2} {2 * i + 1} {2 * i - 1} ");
-		}
+		for (int j = 0; j < 3; j++)
+			for (int i = 0; i < 3; i++)
+			{
+				int x = 10 * i - 10, y = 10 * j - 10;
+				float z = -t * (shape == "east" ? x : shape == "north" ? y : shape == "ridge" ? Mathf.Abs(x) : Mathf.Abs(y));
+				positions.Append(FormattableString.Invariant($"{x} {y} {z} "));
+				int v = 3 * j + i;
+				if (i < 2 && j < 2) triangles.Append($"{v} {v + 1} {v + 4} {v} {v + 4} {v + 3} ");
+			}
 		string dae = "<?xml version=\"1.0\"?><COLLADA xmlns=\"http://www.collada.org/2005/11/COLLADASchema\" version=\"1.4.1\">"
 			+ "<asset><unit meter=\"1\"/><up_axis>Z_UP</up_axis></asset><library_geometries><geometry id=\"g\" name=\"slope\"><mesh>"
-			+ "<source id=\"p\"><float_array id=\"pa\" count=\"" + 6 * xs.Length + "\">" + positions + "</float_array><technique_common>"
-			+ "<accessor source=\"#pa\" count=\"" + 2 * xs.Length + "\" stride=\"3\"><param name=\"X\" type=\"float\"/><param name=\"Y\" type=\"float\"/>"
+			+ "<source id=\"p\"><float_array id=\"pa\" count=\"27\">" + positions + "</float_array><technique_common>"
+			+ "<accessor source=\"#pa\" count=\"9\" stride=\"3\"><param name=\"X\" type=\"float\"/><param name=\"Y\" type=\"float\"/>"
 			+ "<param name=\"Z\" type=\"float\"/></accessor></technique_common></source><vertices id=\"v\"><input semantic=\"POSITION\" source=\"#p\"/></vertices>"
-			+ "<triangles count=\"" + 2 * (xs.Length - 1) + "\"><input semantic=\"VERTEX\" source=\"#v\" offset=\"0\"/><p>" + triangles + "</p></triangles></mesh></geometry></library_geometries>"
+			+ "<triangles count=\"8\"><input semantic=\"VERTEX\" source=\"#v\" offset=\"0\"/><p>" + triangles + "</p></triangles></mesh></geometry></library_geometries>"
 			+ "<library_visual_scenes><visual_scene id=\"s\"><node id=\"n\"><instance_geometry url=\"#g\"/></node></visual_scene></library_visual_scenes>"
 			+ "<scene><instance_visual_scene url=\"#s\"/></scene></COLLADA>";
 		string kml = "<?xml version=\"1.0\"?><kml xmlns=\"http://earth.google.com/kml/2.1\"><Placemark><Model><altitudeMode>relativeToGround</altitudeMode>"
