@@ -181,6 +181,9 @@ public class Player
 		Input.SetAxis("Mouse X", (x - from.x) * 0.1f);
 		Input.SetAxis("Mouse Y", (y - from.y) * 0.1f);
 		Input.SetMousePosition(new Vector3(x, y, 0));
+		EventSystem es = EventSystem.current;
+		for (int b = 0; b < 3 && es != null; b++)
+			if (Input.GetMouseButton(b)) es.PointerMove(new Vector2(x, y), (PointerEventData.InputButton)b);
 		Frames(1);
 	}
 

@@ -98,7 +98,7 @@ public static class Scene
 		Text liveStatusText = Label("LiveStatusText", statusPanel.transform, "", 240, 2, 220, 36);
 		statusPanel.SetActive(false);
 		GameObject banner = Panel("Banner", ui, 0, 315, 470, 45).gameObject;
-		Text bannerFileName = Label("FileName", banner.transform, "", 5, 15, 380, 16);
+		Text bannerFileName = Label("ProjectName", banner.transform, "", 5, 15, 380, 16);
 		banner.AddComponent<ChangeProjectText>();
 		Button menuButton = Btn("MenuButton", banner.transform, "Menu", openMenu.MenuButton, 400, 15);
 		banner.SetActive(false);
@@ -246,6 +246,7 @@ public static class Scene
 		var viewers = new List<HotspotPanelScript> { imagePanel, textPanel, audioPanel };
 		foreach (HotspotPanelScript h in viewers)
 		{
+			Drags(h.gameObject, h.BeginDrag, h.OnDrag);
 			h.otherPanels = viewers.FindAll(o => o != h);
 			h.gameObject.SetActive(false);
 		}
@@ -259,6 +260,7 @@ public static class Scene
 		Btn("ExportCSV", exportPanel.transform, "CSV", exportControl.ExportCSV, 5, 20);
 		Btn("ExportDXF", exportPanel.transform, "DXF", exportControl.ExportDXF, 80, 20);
 		Btn("CloseExport", exportPanel.transform, "Close", exportControl.HidePanel, 40, 2);
+		Drags(exportPanel, exportControl.BeginDrag, exportControl.OnDrag);
 		exportPanel.SetActive(false);
 		Btn("ExportButton", banner.transform, "Export", exportControl.ShowPanel, 335, 15);
 		export.samplesContainer = samples;
@@ -642,6 +644,19 @@ public static class Scene
 		return g;
 	}
 
+	// A drag on the panel moves it, through the scripts' BeginDrag and OnDrag, as the editor's
+	// event trigger wires them.
+	static void Drags(GameObject panel, UnityAction begin, UnityAction drag)
+	{
+		EventTrigger trigger = panel.AddComponent<EventTrigger>();
+		foreach (var (id, call) in new[] { (EventTriggerType.BeginDrag, begin), (EventTriggerType.Drag, drag) })
+		{
+			var entry = new EventTrigger.Entry { eventID = id };
+			entry.callback.AddListener(_ => call());
+			trigger.triggers.Add(entry);
+		}
+	}
+
 	static HotspotPanelScript HotspotPanel(string name, Transform parent)
 	{
 		Image panel = Panel(name, parent, 110, 60, 220, 180);
@@ -795,7 +810,7 @@ public static class Scene
 			Label("Title", panel.transform, "Text label", 5, 72, 220, 14);
 			csp.labelText = Field("LabelText", panel.transform, 5, 40, 220, 16);
 		}
-		csp.buttons[23] = Btn("OK", panel.transform, "OK", null, 160, 5, 60, 14);
+		csp.buttons[23] = Btn("PanelOK", panel.transform, "OK", null, 160, 5, 60, 14);
 		csp.buttons[23].gameObject.AddComponent<RockAttributeController>();
 		return panel.gameObject;
 	}

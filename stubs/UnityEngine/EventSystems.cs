@@ -2,11 +2,40 @@
 // raycasts against the screen rectangles of the graphics, and pointer events.
 using System;
 using System.Collections.Generic;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
 	public interface IEventSystemHandler { }
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+
+	public enum EventTriggerType { BeginDrag = 13, Drag = 5 }
+
+	// The editor's event wiring on an object: each entry's callback runs on its pointer event.
+	public class EventTrigger : MonoBehaviour, IBeginDragHandler, IDragHandler
+	{
+		public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+		public class Entry
+		{
+			public EventTriggerType eventID;
+			public TriggerEvent callback = new TriggerEvent();
+		}
+
+		public List<Entry> triggers = new List<Entry>();
+
+		void Run(EventTriggerType id, BaseEventData data)
+		{
+			foreach (Entry e in triggers)
+				if (e.eventID == id) e.callback.Invoke(data);
+		}
+
+		public void OnBeginDrag(PointerEventData eventData) => Run(EventTriggerType.BeginDrag, eventData);
+		public void OnDrag(PointerEventData eventData) => Run(EventTriggerType.Drag, eventData);
+	}
+
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
@@ -69,6 +98,7 @@ namespace UnityEngine.EventSystems
 		public GameObject pointerEnter { get; set; }
 		public GameObject pointerPress { get; set; }
 		public GameObject rawPointerPress { get; set; }
+		public GameObject pointerDrag { get; set; }
 		public RaycastResult pointerCurrentRaycast { get; set; }
 		public RaycastResult pointerPressRaycast { get; set; }
 	}
@@ -168,6 +198,22 @@ namespace UnityEngine.EventSystems
 			data.pointerPress = ExecuteHierarchy<IPointerDownHandler>(over, h => h.OnPointerDown(data)) ?? HandlerAbove<IPointerClickHandler>(over);
 			presses[button] = data;
 			return data.pointerPress;
+		}
+
+		// host: the mouse moved with a button held: the first move begins a drag of the handler above
+		// the pressed graphic (IBeginDragHandler), and every move drags it (IDragHandler).
+		public void PointerMove(Vector2 position, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
+		{
+			if (!presses.TryGetValue(button, out PointerEventData data)) return;
+			data.position = position;
+			if (data.pointerDrag == null)
+			{
+				data.pointerDrag = HandlerAbove<IDragHandler>(data.rawPointerPress);
+				if (data.pointerDrag == null) return;
+				data.eligibleForClick = false;
+				Execute<IBeginDragHandler>(data.pointerDrag, h => h.OnBeginDrag(data));
+			}
+			Execute<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
 		}
 
 		// host: the mouse button went up at a screen position: IPointerUpHandler on the pressed object,
