@@ -363,6 +363,7 @@ public class Player
 					Toggle own = child.GetComponent<Toggle>();
 					bool circle = sample.greatCircleToggle != null && sample.greatCircleToggle.isOn && sample.greatCircleToggle.gameObject.activeInHierarchy;
 					output.WriteLine("  - " + string.Join(" ", parts) + (sample.onOffToggle != null && sample.onOffToggle.isOn ? " [on]" : " [off]")
+						+ (sample.onOffToggle != null && !sample.onOffToggle.interactable ? " (locked)" : "")
 						+ (circle ? " (circle)" : "") + (own != null && own.isOn ? " (selected)" : ""));
 				}
 			}

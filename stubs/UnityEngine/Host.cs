@@ -14,7 +14,9 @@ namespace UnityEngine
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-		static int frame;
+		// The frame that runs next: what the host does between frames (a click's events) belongs to it,
+		// as Unity handles input at the start of a frame.
+		static int frame = 1;
 		internal static bool loading;
 
 		// host: every exception a script threw, in order.
@@ -42,7 +44,6 @@ namespace UnityEngine
 		// host: runs one frame.
 		public static void Frame()
 		{
-			frame++;
 			Time.BeginFrame();
 			Input.BeginFrame();
 			MonoBehaviour[] list = behaviours.ToArray();
@@ -62,6 +63,7 @@ namespace UnityEngine
 			RunCoroutines(true);
 			DestroyPending();
 			Input.EndFrame();
+			frame++;
 		}
 
 		static void Each(MonoBehaviour[] list, string message)
