@@ -204,8 +204,9 @@ public static class Scene
 		SampleButtonIndexChooser chooser = list.AddComponent<SampleButtonIndexChooser>();
 		OrderController order = list.AddComponent<OrderController>();
 		SampleHeadingToggleController[] headings = Headings(list.transform);
+		// The right panel stands behind the menu from the start: a project loaded from the menu
+		// fills the list while the model is still loading (StartItUp needs its heading active).
 		AssignHeadings(chooser, order, headings);
-		rightPanel.SetActive(false);
 
 		// Warnings of the best fit circle.
 		GameObject bfcBox = Rect("BestFitCircle", ui, 0, 0, 0, 0).gameObject;

@@ -13,15 +13,24 @@ using Xunit;
 /// </summary>
 public sealed class Session : IDisposable
 {
-	public readonly string Folder = Path.Combine(Path.GetTempPath(), "outcrop-" + Guid.NewGuid().ToString("N"));
+	public readonly string Folder;
 	public readonly StringWriter Output = new StringWriter();
 	public readonly Player Player;
+	readonly bool ownFolder;
 
-	public Session(params string[] dataFiles)
+	// A start in a new data folder, or in the folder of an earlier start (the next start of the program).
+	public Session(string folder = null)
 	{
-		Directory.CreateDirectory(Folder);
-		foreach (string f in dataFiles) File.WriteAllText(Path.Combine(Folder, f), "<GeoVis3DData />");
+		ownFolder = folder == null;
+		Folder = folder ?? NewFolder();
 		Player = new Player(Folder, Output);
+	}
+
+	public static string NewFolder()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "outcrop-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		return folder;
 	}
 
 	public void Do(params string[] actions)
@@ -107,6 +116,11 @@ public sealed class Session : IDisposable
 
 	public void Dispose()
 	{
-		try { Directory.Delete(Folder, true); } catch (IOException) { }
+		if (ownFolder) Delete(Folder);
+	}
+
+	public static void Delete(string folder)
+	{
+		try { Directory.Delete(folder, true); } catch (IOException) { }
 	}
 }

@@ -17,8 +17,11 @@ public class StartTests
 			Assert.False(s.Find("LoadPrevious").GetComponent<Button>().interactable);
 			Assert.Equal(0, s.Player.Exceptions);
 		}
-		using (var s = new Session("temp.gvx"))
+		string folder = Session.NewFolder();
+		File.WriteAllText(Path.Combine(folder, "temp.gvx"), "<GeoVis3DData />");
+		using (var s = new Session(folder))
 			Assert.True(s.Find("LoadPrevious").GetComponent<Button>().interactable);
+		Session.Delete(folder);
 	}
 
 	[Fact]
