@@ -95,6 +95,7 @@ public sealed class Session : IDisposable
 		string kml = "<?xml version=\"1.0\"?><kml xmlns=\"http://earth.google.com/kml/2.1\"><Placemark><Model><altitudeMode>relativeToGround</altitudeMode>"
 			+ "<Location><longitude>151.2</longitude><latitude>-33.9</latitude><altitude>12.5</altitude></Location></Model></Placemark></kml>";
 		string path = Path.Combine(Folder, name + ".kmz");
+		File.Delete(path);
 		using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
 		{
 			Entry(zip, "model.dae", Encoding.UTF8.GetBytes(dae));
