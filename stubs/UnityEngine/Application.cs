@@ -4,31 +4,20 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Text;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-
 	public static class Application
 	{
 		static string data = Directory.GetCurrentDirectory().Replace('\\', '/');
 
 		public static string dataPath => data;
-		public static string persistentDataPath => data;
-		public static bool isEditor => false;
-		public static bool isPlaying => true;
-		public static int targetFrameRate = -1;
-		public static RuntimePlatform platform =>
-			RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer
-			: RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 
 		// host: the folder Application.dataPath names (with forward slashes, as Unity gives it).
 		public static void SetDataPath(string path) => data = Path.GetFullPath(path).Replace('\\', '/').TrimEnd('/');
 
 		public static void Quit() => Host.Quit();
-		public static void OpenURL(string url) { }
 	}
 
 	// Kept in Application.dataPath/PlayerPrefs.txt: read on first use (again if the data path changes),
@@ -52,12 +41,10 @@ namespace UnityEngine
 		public static bool HasKey(string key) => Prefs.ContainsKey(key);
 		public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
 		public static float GetFloat(string key, float defaultValue = 0f) => Prefs.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-		public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 		public static void SetInt(string key, int value) => Set(key, value);
 		public static void SetFloat(string key, float value) => Set(key, value);
 		public static void SetString(string key, string value) => Set(key, value ?? "");
 		public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-		public static void DeleteAll() { Prefs.Clear(); Save(); }
 
 		static void Set(string key, object value)
 		{
@@ -122,14 +109,9 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) => Console.Out.WriteLine(Text(message));
-		public static void Log(object message, Object context) => Log(message);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void LogWarning(object message) => Log(message);
-		public static void LogWarning(object message, Object context) => Log(message);
 		public static void LogError(object message) => Log(message);
-		public static void LogError(object message, Object context) => Log(message);
 		public static void LogException(Exception exception) => Log(exception);
-		public static void LogException(Exception exception, Object context) => Log(exception);
 
 		static string Text(object message) => message == null ? "Null" : message is Object o && o == null && !ReferenceEquals(o, null) ? "null" : message.ToString();
 	}

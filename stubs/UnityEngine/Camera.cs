@@ -45,15 +45,11 @@ namespace UnityEngine
 			set => rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height);
 		}
 
-		public int pixelWidth => (int)pixelRect.width;
-		public int pixelHeight => (int)pixelRect.height;
-
 		public float aspect
 		{
 			get { Rect p = pixelRect; return aspectSet ? aspectValue : p.height > 0 ? p.width / p.height : 1f; }
 			set { aspectValue = value; aspectSet = true; }
 		}
-		public void ResetAspect() => aspectSet = false;
 
 		// Camera space here: x right, y up, z forward (Unity's view before its z flip), no scale.
 		Vector3 ViewportToCamera(Vector3 v)
@@ -88,7 +84,6 @@ namespace UnityEngine
 
 		// z is the distance in world units in front of the camera.
 		public Vector3 ViewportToWorldPoint(Vector3 v) => CameraToWorld(ViewportToCamera(v));
-		public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(ScreenToViewportPoint(s));
 		public Vector3 WorldToViewportPoint(Vector3 p) => CameraToViewport(WorldToCamera(p));
 		public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
 
@@ -99,12 +94,6 @@ namespace UnityEngine
 			return orthographic ? new Ray(near, transform.forward) : new Ray(near, near - transform.position);
 		}
 		public Ray ScreenPointToRay(Vector3 s) => ViewportPointToRay(ScreenToViewportPoint(s));
-
-		public Matrix4x4 worldToCameraMatrix => Matrix4x4.Scale(new Vector3(1, 1, -1)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
-		public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
-		public Matrix4x4 projectionMatrix => orthographic
-			? Matrix4x4.Ortho(-orthographicSize * aspect, orthographicSize * aspect, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane)
-			: Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
 
 		// Copies the settings, the transform's position and rotation, and the layer.
 		public void CopyFrom(Camera other)

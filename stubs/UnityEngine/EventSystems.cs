@@ -42,43 +42,19 @@ namespace UnityEngine.EventSystems
 
 	public abstract class UIBehaviour : MonoBehaviour
 	{
-		protected virtual void Awake() { }
 		protected virtual void OnEnable() { }
-		protected virtual void Start() { }
 		protected virtual void OnDisable() { }
-		protected virtual void OnDestroy() { }
 		public virtual bool IsActive() => isActiveAndEnabled;
-		public bool IsDestroyed() => this == null;
 	}
-
-	public abstract class BaseRaycaster : UIBehaviour { }
 
 	public struct RaycastResult
 	{
 		public GameObject gameObject { get; set; }
-		public BaseRaycaster module;
-		public float distance;
-		public float index;
-		public int depth;
-		public int sortingLayer;
-		public int sortingOrder;
-		public Vector3 worldPosition;
-		public Vector3 worldNormal;
-		public Vector2 screenPosition;
-		public bool isValid => gameObject != null;
-		public void Clear() => this = default;
-		public override string ToString() => "Name: " + gameObject + "\nindex: " + index + "\ndepth: " + depth;
 	}
 
 	public class BaseEventData
 	{
-		readonly EventSystem eventSystem;
-		public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
-		public bool used { get; private set; }
-		public void Use() => used = true;
-		public void Reset() => used = false;
-		public GameObject selectedObject { get; set; }
-		protected EventSystem system => eventSystem;
+		public BaseEventData(EventSystem eventSystem) { }
 	}
 
 	public class PointerEventData : BaseEventData
@@ -88,19 +64,11 @@ namespace UnityEngine.EventSystems
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
 		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
 		public InputButton button { get; set; }
-		public int pointerId { get; set; } = -1;
-		public int clickCount { get; set; }
-		public float clickTime { get; set; }
 		public bool eligibleForClick { get; set; }
-		public GameObject pointerEnter { get; set; }
 		public GameObject pointerPress { get; set; }
 		public GameObject rawPointerPress { get; set; }
 		public GameObject pointerDrag { get; set; }
-		public RaycastResult pointerCurrentRaycast { get; set; }
-		public RaycastResult pointerPressRaycast { get; set; }
 	}
 
 	public class EventSystem : UIBehaviour
@@ -145,13 +113,6 @@ namespace UnityEngine.EventSystems
 				raycastResults.Add(new RaycastResult
 				{
 					gameObject = hits[i].gameObject,
-					module = null,
-					distance = 0f,
-					index = raycastResults.Count,
-					depth = i,
-					screenPosition = eventData.position,
-					worldPosition = new Vector3(eventData.position.x, eventData.position.y, 0f),
-					worldNormal = -Vector3.forward,
 				});
 			}
 		}
@@ -189,11 +150,10 @@ namespace UnityEngine.EventSystems
 		// is remembered as pressed. Returns the pressed object or null.
 		public GameObject PointerDown(Vector2 position, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
 		{
-			var data = new PointerEventData(this) { position = position, pressPosition = position, button = button, eligibleForClick = true };
+			var data = new PointerEventData(this) { position = position, button = button, eligibleForClick = true };
 			var results = new List<RaycastResult>();
 			RaycastAll(data, results);
 			GameObject over = results.Count > 0 ? results[0].gameObject : null;
-			data.pointerCurrentRaycast = data.pointerPressRaycast = results.Count > 0 ? results[0] : default;
 			data.rawPointerPress = over;
 			data.pointerPress = ExecuteHierarchy<IPointerDownHandler>(over, h => h.OnPointerDown(data)) ?? HandlerAbove<IPointerClickHandler>(over);
 			presses[button] = data;
@@ -226,13 +186,10 @@ namespace UnityEngine.EventSystems
 			var results = new List<RaycastResult>();
 			RaycastAll(data, results);
 			GameObject over = results.Count > 0 ? results[0].gameObject : null;
-			data.pointerCurrentRaycast = results.Count > 0 ? results[0] : default;
 			if (data.pointerPress == null) return;
 			Execute<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
 			if (data.eligibleForClick && data.pointerPress == HandlerAbove<IPointerClickHandler>(over))
 			{
-				data.clickCount = 1;
-				data.clickTime = Time.time;
 				Execute<IPointerClickHandler>(data.pointerPress, h => h.OnPointerClick(data));
 			}
 			data.pointerPress = null;

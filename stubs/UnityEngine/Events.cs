@@ -27,8 +27,6 @@ namespace UnityEngine.Events
 			if (action != null) runtime.Add(new Call { action = action });
 		}
 
-		protected void RemoveRuntime(Delegate action) => runtime.RemoveAll(c => c.action.Equals(action));
-
 		protected void AddPersistent(Delegate action, bool hasArgument, object argument)
 		{
 			if (action == null) throw new ArgumentNullException(nameof(action));
@@ -40,11 +38,6 @@ namespace UnityEngine.Events
 
 		// host: a persistent listener wired with a fixed argument, as the editor's static parameter.
 		public void AddPersistentListener<TArg>(UnityAction<TArg> call, TArg argument) => AddPersistent(call, true, argument);
-
-		public void RemoveAllListeners() => runtime.Clear();
-		public int GetPersistentEventCount() => persistent.Count;
-		public Object GetPersistentTarget(int index) => persistent[index].action.Target as Object;
-		public string GetPersistentMethodName(int index) => persistent[index].action.Method.Name;
 
 		// Persistent listeners first, then runtime ones, each in the order added; on a snapshot, so
 		// listeners added or removed during the call take effect from the next Invoke.
@@ -91,7 +84,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => AddRuntime(call);
-		public void RemoveListener(UnityAction call) => RemoveRuntime(call);
 		public void Invoke() => InvokeAll(Array.Empty<object>());
 	}
 
@@ -99,10 +91,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) => AddRuntime(call);
-		public void RemoveListener(UnityAction<T0> call) => RemoveRuntime(call);
-
-		// host: a persistent listener that receives the event's argument.
-		public void AddPersistentListener(UnityAction<T0> call) => AddPersistent(call, false, null);
 
 		public void Invoke(T0 arg0) => InvokeAll(new object[] { arg0 });
 	}

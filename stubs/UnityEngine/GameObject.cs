@@ -37,7 +37,6 @@ namespace UnityEngine
 		public bool activeSelf => activeSelfValue;
 		public bool activeInHierarchy => !destroyed && activeSelfValue && !IsAsset && (transformValue.parent == null || transformValue.parent.gameObject.activeInHierarchy);
 		public bool active { get => activeInHierarchy; set => SetActive(value); }
-		public bool CompareTag(string t) => tag == t;
 
 		internal bool IsAsset => transformValue.root.gameObject.asset;
 
@@ -111,9 +110,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type t) => components.FirstOrDefault(c => t.IsInstanceOfType(c) && !c.destroyed);
-		public Component GetComponent(string typeName) => components.FirstOrDefault(c => c.GetType().Name == typeName && !c.destroyed);
 		public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
-		public Component[] GetComponents(Type t) => components.Where(c => t.IsInstanceOfType(c) && !c.destroyed).ToArray();
 
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive)
@@ -136,24 +133,6 @@ namespace UnityEngine
 			found.AddRange(g.GetComponents<T>());
 			foreach (Transform child in g.transformValue.children.ToArray())
 				Collect(child.gameObject, includeInactive, found);
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transformValue; t != null; t = t.parent)
-			{
-				T c = t.gameObject.GetComponent<T>();
-				if (c != null && t.gameObject.activeInHierarchy) return c;
-			}
-			return default;
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var found = new List<T>();
-			for (Transform t = transformValue; t != null; t = t.parent)
-				if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents<T>());
-			return found.ToArray();
 		}
 
 		// An active object by name, or by a path of names from a root ("Canvas/Panel/OK").
@@ -186,9 +165,6 @@ namespace UnityEngine
 			Transform t = root.transform.Find(string.Join("/", parts.Skip(1)));
 			return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
 		}
-
-		public static GameObject FindWithTag(string tag) =>
-			Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => g.tag == tag);
 
 		internal override void MarkDestroyed()
 		{

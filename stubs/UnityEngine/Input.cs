@@ -43,8 +43,6 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-		public static bool anyKey => held.Count > 0;
-		public static bool anyKeyDown => KeysDownThisFrame().Count > 0;
 
 		// "Mouse X", "Mouse Y" and "Mouse ScrollWheel" are set by the host; "Horizontal" and "Vertical"
 		// come from the held keys (A/D/Left/Right, W/S/Up/Down) unless the host set them this frame.
@@ -108,10 +106,7 @@ namespace UnityEngine
 
 		public EventType type = EventType.Layout;
 		public KeyCode keyCode;
-		public char character;
 		public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
-		public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag;
-		public void Use() => type = EventType.Used;
 
 		// The first key pressed this frame as a KeyDown event, else a Layout event; the host may set it.
 		public static Event current
@@ -122,9 +117,7 @@ namespace UnityEngine
 				List<KeyCode> down = Input.KeysDownThisFrame();
 				if (down.Count == 0) return new Event();
 				KeyCode k = down[0];
-				char c = (int)k >= 32 && (int)k < 127 ? (char)k : '\0';
-				if (c >= 'a' && c <= 'z' && (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))) c = char.ToUpperInvariant(c);
-				return new Event { type = EventType.KeyDown, keyCode = k, character = c };
+				return new Event { type = EventType.KeyDown, keyCode = k };
 			}
 			set => hostEvent = value;
 		}
@@ -133,7 +126,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime => 1f / 30f;
-		public static float unscaledDeltaTime => deltaTime;
 		public static float time { get; private set; }
 		public static int frameCount { get; private set; }
 

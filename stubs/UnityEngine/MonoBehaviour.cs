@@ -81,8 +81,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			MethodInfo m = Host.FindMethod(GetType(), methodName);
@@ -90,9 +88,6 @@ namespace UnityEngine
 			return StartCoroutine((IEnumerator)m.Invoke(this, args));
 		}
 
-		public void StopCoroutine(Coroutine c) => Host.StopCoroutines(x => x == c);
-		public void StopCoroutine(IEnumerator routine) => Host.StopCoroutines(x => x.routine == routine);
-		public void StopCoroutine(string methodName) => Host.StopCoroutines(x => x.owner == this && x.routine.GetType().Name.Contains("<" + methodName + ">"));
 		public void StopAllCoroutines() => Host.StopCoroutines(x => x.owner == this);
 
 		public static void print(object message) => Debug.Log(message);

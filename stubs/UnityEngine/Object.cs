@@ -31,7 +31,6 @@ namespace UnityEngine
 
 		public virtual string name { get => objectName; set => objectName = value; }
 		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() => id;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 		public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
 		public override int GetHashCode() => id;
@@ -48,8 +47,6 @@ namespace UnityEngine
 		}
 
 		public static void Destroy(Object obj) => Host.ScheduleDestroy(obj, 0f);
-		public static void Destroy(Object obj, float t) => Host.ScheduleDestroy(obj, t);
-		public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
 
 		public static T FindObjectOfType<T>() where T : Object
 		{
@@ -68,12 +65,8 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public static Object Instantiate(Object original) => Instantiate(original, null, false, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Instantiate(original, null, false, new Pose(position, rotation));
-		public static Object Instantiate(Object original, Transform parent) => Instantiate(original, parent, false, null);
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate(original, null, false, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate(original, null, false, new Pose(position, rotation));
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate(original, parent, false, null);
 
 		struct Pose
 		{

@@ -14,18 +14,11 @@ namespace UnityEngine
 		public bool isTrigger;
 
 		internal virtual bool RaycastNearest(Ray ray, float maxDistance, ref RaycastHit hit) => false;
-
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			hitInfo = new RaycastHit();
-			return RaycastNearest(ray, maxDistance, ref hitInfo);
-		}
 	}
 
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
 
 		[NonSerialized] Mesh cachedMesh;
 		[NonSerialized] int cachedVersion;
@@ -88,13 +81,6 @@ namespace UnityEngine
 				hit.triangleIndex = t / 3;
 				hit.collider = this;
 			}
-			if (found)
-			{
-				Vector2[] uv = sharedMesh.UvNoCopy;
-				int i0 = tris[hit.triangleIndex * 3], i1 = tris[hit.triangleIndex * 3 + 1], i2 = tris[hit.triangleIndex * 3 + 2];
-				Vector3 b = hit.barycentricCoordinate;
-				hit.textureCoord = uv.Length == worldVerts.Length && uv.Length > 0 ? uv[i0] * b.x + uv[i1] * b.y + uv[i2] * b.z : Vector2.zero;
-			}
 			return found;
 		}
 
@@ -124,7 +110,6 @@ namespace UnityEngine
 		public float distance;
 		public Vector3 barycentricCoordinate;
 		public int triangleIndex;
-		public Vector2 textureCoord;
 		internal Collider hitCollider;
 
 		public Collider collider { get => hitCollider; internal set => hitCollider = value; }
@@ -135,45 +120,17 @@ namespace UnityEngine
 	{
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "RayCasts", "Model" };
 
-		int mask;
-		public int value { get => mask; set => mask = value; }
-
-		public static implicit operator int(LayerMask m) => m.mask;
-		public static implicit operator LayerMask(int i) => new LayerMask { mask = i };
-
 		public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
-		public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] ?? "" : "";
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int m = 0;
-			foreach (string n in layerNames)
-			{
-				int l = NameToLayer(n);
-				if (l >= 0) m |= 1 << l;
-			}
-			return m;
-		}
 	}
 
 	public static class Physics
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 		public static bool queriesHitTriggers = true;
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
 			Cast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-			Cast(ray.origin, ray.direction, out _, maxDistance, layerMask, queryTriggerInteraction);
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-			Cast(origin, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-			Cast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
 
 		static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction qti)
 		{

@@ -188,19 +188,6 @@ namespace UnityEngine.UI
 		}
 
 		public bool AnyTogglesOn() => Toggles.Any(t => t.isOn);
-		public IEnumerable<Toggle> ActiveToggles() => Toggles.Where(t => t.isOn).ToList();
-
-		public void SetAllTogglesOff(bool sendCallback = true)
-		{
-			bool old = m_AllowSwitchOff;
-			m_AllowSwitchOff = true;
-			foreach (Toggle t in Toggles.ToArray())
-			{
-				if (sendCallback) t.isOn = false;
-				else t.SetIsOnWithoutNotify(false);
-			}
-			m_AllowSwitchOff = old;
-		}
 	}
 
 	public class Slider : Selectable
@@ -209,7 +196,6 @@ namespace UnityEngine.UI
 
 		float m_MinValue;
 		float m_MaxValue = 1f;
-		bool m_WholeNumbers;
 		float m_Value;
 		SliderEvent m_OnValueChanged = new SliderEvent();
 
@@ -231,15 +217,9 @@ namespace UnityEngine.UI
 			set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value, true); } }
 		}
 
-		public bool wholeNumbers
-		{
-			get => m_WholeNumbers;
-			set { if (m_WholeNumbers != value) { m_WholeNumbers = value; Set(m_Value, true); } }
-		}
-
 		public float value
 		{
-			get => m_WholeNumbers ? (float)Math.Round(m_Value) : m_Value;
+			get => m_Value;
 			set => Set(value, true);
 		}
 
@@ -261,7 +241,6 @@ namespace UnityEngine.UI
 		void Set(float input, bool sendCallback)
 		{
 			float v = input < m_MinValue ? m_MinValue : input > m_MaxValue ? m_MaxValue : input;
-			if (m_WholeNumbers) v = (float)Math.Round(v);
 			if (m_Value == v) return;
 			m_Value = v;
 			if (sendCallback) m_OnValueChanged.Invoke(v);
@@ -276,15 +255,10 @@ namespace UnityEngine.UI
 		public class OptionData
 		{
 			string m_Text;
-			Sprite m_Image;
 
-			public OptionData() { }
 			public OptionData(string text) { m_Text = text; }
-			public OptionData(Sprite image) { m_Image = image; }
-			public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
 
 			public string text { get => m_Text; set => m_Text = value; }
-			public Sprite image { get => m_Image; set => m_Image = value; }
 		}
 
 		Text m_CaptionText;
@@ -318,9 +292,6 @@ namespace UnityEngine.UI
 			set => Set(value, true);
 		}
 
-		// host: sets the value as a scene would hold it, without raising onValueChanged.
-		public void SetValueWithoutNotify(int input) => Set(input, false);
-
 		// host: a user's choice of the option at index in the opened list.
 		public void Choose(int index)
 		{
@@ -339,25 +310,6 @@ namespace UnityEngine.UI
 		{
 			if (m_CaptionText == null) return;
 			m_CaptionText.text = m_Options.Count > 0 ? m_Options[Math.Clamp(m_Value, 0, m_Options.Count - 1)].text ?? "" : "";
-		}
-
-		public void AddOptions(List<OptionData> options)
-		{
-			m_Options.AddRange(options);
-			RefreshShownValue();
-		}
-
-		public void AddOptions(List<string> options)
-		{
-			foreach (string s in options) m_Options.Add(new OptionData(s));
-			RefreshShownValue();
-		}
-
-		public void ClearOptions()
-		{
-			m_Options.Clear();
-			m_Value = 0;
-			RefreshShownValue();
 		}
 
 		// Opening the list draws nothing here; the host picks an option with Choose.
@@ -380,12 +332,6 @@ namespace UnityEngine.UI
 			set => m_OnValueChanged = value;
 		}
 
-		public SubmitEvent onEndEdit
-		{
-			get => m_OnEndEdit;
-			set => m_OnEndEdit = value;
-		}
-
 		public Text textComponent
 		{
 			get => m_TextComponent;
@@ -397,9 +343,6 @@ namespace UnityEngine.UI
 			get => m_Text;
 			set => SetText(value, true);
 		}
-
-		// host: sets the text as a scene would hold it, without raising onValueChanged.
-		public void SetTextWithoutNotify(string input) => SetText(input, false);
 
 		// host: a user types the whole text into the field and leaves it: onValueChanged (if it
 		// changed), then onEndEdit.

@@ -63,9 +63,6 @@ namespace UnityEngine.UI
 
 	public class CanvasScaler : UIBehaviour
 	{
-		public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
-
-		public ScaleMode uiScaleMode = ScaleMode.ConstantPixelSize;
 		public Vector2 referenceResolution = new Vector2(800, 600);
 	}
 }
