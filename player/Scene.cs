@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -666,12 +667,16 @@ public static class Scene
 		return h;
 	}
 
-	// The list's headings, in the order OrderController gives them, each with its toggle.
+	// The headings' fields in SampleButtonIndexChooser and OrderController, in the order OrderController
+	// gives them; each heading object is named after its field, the multi-line one "MultiLineFeatures".
+	static readonly string[] headingFields = { "PlanarFeatures", "S0", "S1", "SQuestion", "Fault", "Joint", "Vein", "FoldAxialPlane", "OtherPlanar",
+		"LinearFeatures", "Intersection", "FoldAxis", "Stretching", "L1", "L2", "L3", "Mineral", "Slickenline", "Slickenfibre", "OtherLineation",
+		"MultiLine", "TextLabel", "Ruler", "Hotspot", "BFC" };
+
+	// The list's headings, each with its toggle.
 	static SampleHeadingToggleController[] Headings(Transform list)
 	{
-		string[] names = { "PlanarFeatures", "S0", "S1", "SQuestion", "Fault", "Joint", "Vein", "FoldAxialPlane", "OtherPlanar",
-			"LinearFeatures", "Intersection", "FoldAxis", "Stretching", "L1", "L2", "L3", "Mineral", "Slickenline", "Slickenfibre", "OtherLineation",
-			"MultiLineFeatures", "TextLabel", "Ruler", "Hotspot", "BFC" };
+		string[] names = headingFields.Select(f => f == "MultiLine" ? "MultiLineFeatures" : f).ToArray();
 		string[] titles = { "Planar features", "S0", "S1", "S?", "Fault", "Joint", "Vein", "Fold axial plane", "Other",
 			"Linear features", "Intersection", "Fold axis", "Stretching", "L1", "L2", "L3", "Mineral", "Slickenline", "Slickenfibre", "Other",
 			"Multi-line", "Text label", "Ruler", "Hotspot", "Best fit circle" };
@@ -697,9 +702,7 @@ public static class Scene
 
 	static void AssignHeadings(SampleButtonIndexChooser chooser, OrderController order, SampleHeadingToggleController[] h)
 	{
-		string[] fields = { "PlanarFeatures", "S0", "S1", "SQuestion", "Fault", "Joint", "Vein", "FoldAxialPlane", "OtherPlanar",
-			"LinearFeatures", "Intersection", "FoldAxis", "Stretching", "L1", "L2", "L3", "Mineral", "Slickenline", "Slickenfibre", "OtherLineation",
-			"MultiLine", "TextLabel", "Ruler", "Hotspot", "BFC" };
+		string[] fields = headingFields;
 		for (int i = 0; i < fields.Length; i++)
 		{
 			typeof(SampleButtonIndexChooser).GetField(fields[i]).SetValue(chooser, h[i].transform);
