@@ -182,7 +182,8 @@ public static class Scene
 		Image camPoint = Image("StereoNetCamPoint", stereoNet.transform, 0, 0, 4, 4);
 		Centre(camPoint.rectTransform);
 		GameObject instructions = Panel("Instructions", right, 10, 100, 150, 150).gameObject;
-		Text instructionsText = Label("InstructionsText", instructions.transform, "", 0, 0, 150, 150);
+		Text instructionsText = Label("InstructionsText", instructions.transform, "To rotate the camera, click and drag mouse or use W, S, A, D, Q and E.\n" +
+			"To pan the camera, right click and drag mouse or use arrow keys.\nTo zoom, use the mouse scrollwheel or + and -.", 0, 0, 150, 150);
 		instructions.SetActive(false);
 		Text poleToPlane = Label("PoleToPlaneText", right, "", 5, 86, 60, 12);
 		Text dipText = Label("DipText", right, "", 65, 86, 45, 12);

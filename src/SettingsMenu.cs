@@ -458,6 +458,7 @@ public class SettingsMenu : MonoBehaviour {
 	}
 
 	public void SetCustomControlsMessage(){
+		defaultCameraControls = false;
 		keyControlsText.text = "Camera key controls currently set to custom";
 	}
 

@@ -125,6 +125,7 @@ public class CameraAndSettingsTests
 		{
 			Assert.True(s.Find("DisplayInstructions").GetComponent<Toggle>().isOn);
 			Assert.False(s.Find("StereoNet").activeSelf);
+			Assert.StartsWith("To rotate the camera, click and drag mouse or use W, S, A, D, Q and E.", Text(s, "InstructionsText").text);
 			Assert.Equal(2f, s.Find("PoleSize").GetComponent<Slider>().value);
 			Assert.Equal(12f, Object.FindObjectOfType<RayCaster>().spread);
 		}
@@ -158,6 +159,9 @@ public class CameraAndSettingsTests
 		{
 			s.Do("key I 6");
 			Assert.Equal("View\nPlunge: 60 Trend: 180", Text(s, "StatusText").text);
+			s.Do("press MenuButton", "press Settings", "press ResumeFromSettings");
+			Assert.StartsWith("To rotate the camera, click and drag mouse or use I, K, J, L, U and O.", Text(s, "InstructionsText").text);
+			Assert.Equal("Camera key controls currently set to custom", Text(s, "KeyControlsText").text);
 			s.Do("press MenuButton", "press Settings", "press DefaultControls", "press ResumeFromSettings", "move 500 400", "key W 6");
 			Assert.Equal("View\nPlunge: 30 Trend: 180", Text(s, "StatusText").text);
 			Assert.Equal(0, s.Player.Exceptions);
