@@ -5,7 +5,8 @@ using System.Text;
 
 /// <summary>
 /// Writes every sample to a CSV or DXF file that the chooser names. Coordinates are in the model's
-/// own units: the scene position with the import's offset and scale undone (see GPSCoords).
+/// own units and axes: the scene position with the import's offset, scale and axis change undone
+/// (see GPSCoords and ColladaImporter).
 /// </summary>
 public class Export : MonoBehaviour {
 	/// <summary>
@@ -43,7 +44,7 @@ public class Export : MonoBehaviour {
 			Probe p = pd.GetProbeType();
 			bool oriented = p != Probe.MULTILINE && p != Probe.TEXTLABEL && p != Probe.RULER && p != Probe.HOTSPOT;
 			Vector3 v = ModelPosition(pd);
-			sb.Append(ProbeUtil.ToString(p)).Append(',').Append(Quote(FeatureTypeUtil.ToString(pd.GetFeatureType()))).Append(',');
+			sb.Append(ProbeUtil.ToString(p)).Append(',').Append(Quote(Feature(pd))).Append(',');
 			sb.Append(oriented ? Number(pd.GetDip()) : "").Append(',').Append(oriented ? Number(pd.GetDipDirection()) : "").Append(',');
 			sb.Append(Number(v.x)).Append(',').Append(Number(v.y)).Append(',').Append(Number(v.z)).Append(',');
 			sb.Append(Quote(SampleText(pd))).Append('\n');
@@ -55,14 +56,22 @@ public class Export : MonoBehaviour {
 		StringBuilder sb = new StringBuilder("0\nSECTION\n2\nENTITIES\n");
 		foreach (PlaneData pd in samples) {
 			Vector3 v = ModelPosition(pd);
-			sb.Append("0\nPOINT\n8\n").Append(FeatureTypeUtil.ToString(pd.GetFeatureType()));
+			sb.Append("0\nPOINT\n8\n").Append(Feature(pd));
 			sb.Append("\n10\n").Append(Number(v.x)).Append("\n20\n").Append(Number(v.y)).Append("\n30\n").Append(Number(v.z)).Append('\n');
 		}
 		return sb.Append("0\nENDSEC\n0\nEOF\n").ToString();
 	}
 
+	// The import turned the model's Z_UP (x, y, z) into the scene's (-x, z, -y).
 	Vector3 ModelPosition(PlaneData pd) {
-		return (pd.transform.position + gps.modelOffset) * gps.modelScale;
+		Vector3 v = (pd.transform.position + gps.modelOffset) * gps.modelScale;
+		return new Vector3(-v.x, -v.z, v.y);
+	}
+
+	// Hotspots and best fit circles are named by their kind, as SaveToFile names them; the rest by the feature they carry.
+	static string Feature(PlaneData pd) {
+		Probe p = pd.GetProbeType();
+		return FeatureTypeUtil.ToString(p == Probe.HOTSPOT ? FeatureType.HOTSPOT : p == Probe.BESTFITCIRCLE ? FeatureType.BESTFITCIRCLE : pd.GetFeatureType());
 	}
 
 	string SampleText(PlaneData pd) {

@@ -100,12 +100,15 @@ public class SaveLoadTests
 	}
 
 	[Fact]
-	public void ExportWritesEverySampleAsCsvAndDxfInTheModelsUnits()
+	public void ExportWritesEverySampleAsCsvAndDxfInTheModelsUnitsAndAxes()
 	{
 		using var s = new Session();
+		string png = Path.Combine(s.Folder, "photo.png");
+		File.WriteAllBytes(png, Session.Png);
 		s.Import(s.Site());
-		s.Do("doubleclick " + Session.OnModel(0.5f, 0f), "wait 10", "choose ProbeDropdown 6", "doubleclick " + Session.OnModel(-0.5f, 0f), "wait 5",
-			"type LabelText fold hinge", "press PanelOK", "move 1200 700", "press MenuButton", "press Save", "type FileName site", "press OK");
+		s.Do("choose PointPlaneDropdown 3", "doubleclick " + Session.OnModel(0.5f, 0f), "wait 10", "choose ProbeDropdown 6", "doubleclick " + Session.OnModel(-0.5f, 0f), "wait 5",
+			"type LabelText fold hinge", "press PanelOK", "choose ProbeDropdown 9", "doubleclick " + Session.OnModel(0f, 0.5f), "wait 5",
+			"press ChooseFile", "type FileName " + png, "press OK", "press PanelOK", "move 1200 700", "press MenuButton", "press Save", "type FileName site", "press OK");
 
 		s.Do("press ExportButton", "press ExportCSV");
 		Assert.Equal("site", s.Find("FileDialog/FileName").GetComponent<InputField>().text);
@@ -113,20 +116,19 @@ public class SaveLoadTests
 
 		string[] csv = File.ReadAllLines(Path.Combine(s.Folder, "site.csv"));
 		Assert.Equal("Probe,Feature,Dip/Plunge,DipDirection/Trend,X,Y,Z,Text", csv[0]);
-		// Half-way east on the slope: 5 m east of the centre and 2.887 m down, on the axes the import gives.
+		// Half-way east on the slope: in model.dae's axes 5 m east, on the centre line, 2.887 m down.
 		string[] point = csv[1].Split(',');
-		Assert.Equal(new[] { "Point", "S0" }, point.Take(2));
-		float[] values = point.Skip(2).Take(4).Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
-		Assert.Equal(30f, values[0], 2);
-		Assert.Equal(90f, values[1], 2);
-		Assert.Equal(-5f, values[2], 0);
-		Assert.Equal(-2.887f, values[3], 0);
+		Assert.Equal(new[] { "Point", "Fault" }, point.Take(2));
+		float[] values = point.Skip(2).Take(5).Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+		Assert.Equal(new[] { 30f, 90f, 5f, 0f, -2.887f }, values, (a, b) => System.Math.Abs(a - b) < 0.2f);
 		Assert.Equal(new[] { "Label", "Text label", "", "" }, csv[2].Split(',').Take(4));
 		Assert.EndsWith(",fold hinge", csv[2]);
+		Assert.StartsWith("Hotspot,Hotspot,,,", csv[3]);
 
 		string dxf = File.ReadAllText(Path.Combine(s.Folder, "points.dxf"));
-		Assert.StartsWith("0\nSECTION\n2\nENTITIES\n0\nPOINT\n8\nS0\n10\n", dxf);
-		Assert.Equal(2, dxf.Split("\nPOINT\n").Length - 1);
+		Assert.StartsWith("0\nSECTION\n2\nENTITIES\n0\nPOINT\n8\nFault\n10\n" + point[4] + "\n20\n" + point[5] + "\n30\n" + point[6] + "\n", dxf);
+		Assert.Contains("0\nPOINT\n8\nHotspot\n", dxf);
+		Assert.Equal(3, dxf.Split("\nPOINT\n").Length - 1);
 		Assert.EndsWith("0\nENDSEC\n0\nEOF\n", dxf);
 		Assert.Equal(0, s.Player.Exceptions);
 	}
