@@ -199,8 +199,8 @@ public class PlaneOfBestFit : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Least-squares fit of z = a*x + b*y + c over centred points. m and v are its normal
-	/// equations. If the points projected onto XY are collinear, m is singular.
+	/// Least-squares fit of the height y = a*x + b*z + c over centred points. m and v are its normal
+	/// equations. If the points projected onto XZ are collinear, m is singular.
 	/// </summary>
 	private void CalculatePlaneOfBestFit()
     {
@@ -222,24 +222,24 @@ public class PlaneOfBestFit : MonoBehaviour {
 
 		for (int i = 0; i < copy.Length; i ++) {
 			m.SetElement(0, 0, m.GetElement(0, 0) + copy[i].x * copy[i].x);
-			m.SetElement(0, 1, m.GetElement(0, 1) + copy[i].x * copy[i].y);
+			m.SetElement(0, 1, m.GetElement(0, 1) + copy[i].x * copy[i].z);
 			m.SetElement(0, 2, m.GetElement(0, 2) + copy[i].x                 );
-			m.SetElement(1, 0, m.GetElement(1, 0) + copy[i].x * copy[i].y);
-			m.SetElement(1, 1, m.GetElement(1, 1) + copy[i].y * copy[i].y);
-			m.SetElement(1, 2, m.GetElement(1, 2) + copy[i].y                 );
+			m.SetElement(1, 0, m.GetElement(1, 0) + copy[i].x * copy[i].z);
+			m.SetElement(1, 1, m.GetElement(1, 1) + copy[i].z * copy[i].z);
+			m.SetElement(1, 2, m.GetElement(1, 2) + copy[i].z                 );
 			m.SetElement(2, 0, m.GetElement(2, 0) + copy[i].x                 );
-			m.SetElement(2, 1, m.GetElement(2, 1) + copy[i].y                 );
-			v.SetElement(0, 0, v.GetElement(0, 0) + copy[i].x * copy[i].z);
-			v.SetElement(1, 0, v.GetElement(1, 0) + copy[i].y * copy[i].z);
-			v.SetElement(2, 0, v.GetElement(2, 0) + copy[i].z                 );
+			m.SetElement(2, 1, m.GetElement(2, 1) + copy[i].z                 );
+			v.SetElement(0, 0, v.GetElement(0, 0) + copy[i].x * copy[i].y);
+			v.SetElement(1, 0, v.GetElement(1, 0) + copy[i].z * copy[i].y);
+			v.SetElement(2, 0, v.GetElement(2, 0) + copy[i].y                 );
 		}
-		// The (2,2) entry is the point count N. Because the points are centred, the x and y sums
+		// The (2,2) entry is the point count N. Because the points are centred, the x and z sums
 		// are about zero, so c comes out near zero.
 		m.SetElement(2, 2, copy.Length);
 
 		GeneralMatrix c = m.Solve (v);
 
-		Vector3 n = new Vector3((float) c.GetElement(0, 0), (float) c.GetElement(1, 0), -1f);
+		Vector3 n = new Vector3((float) c.GetElement(0, 0), -1f, (float) c.GetElement(1, 0));
 		n = n.normalized;
 
 		// The normal is flipped to point toward +y so the quad's facing does not depend on the
@@ -248,8 +248,8 @@ public class PlaneOfBestFit : MonoBehaviour {
 			n = -n;
 		}
 
-		// c is the z offset at the centroid, so the plane passes through average + (0, 0, c).
-		posOfPlane = new Vector3(0, 0, (float) c.GetElement(2, 0));
+		// c is the y offset at the centroid, so the plane passes through average + (0, c, 0).
+		posOfPlane = new Vector3(0, (float) c.GetElement(2, 0), 0);
 		posOfPlane += average;
 		
 		p = new Plane (n, posOfPlane);				

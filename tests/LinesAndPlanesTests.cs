@@ -33,10 +33,13 @@ public class LinesAndPlanesTests
 		Assert.Equal(0, s.Player.Exceptions);
 	}
 
-	[Fact]
-	public void PlaneOfBestFitFitsTheNodesAndUndoesTheLastOne()
+	// The height is fitted over both horizontal axes: a face dipping east fits as exactly as one dipping north.
+	[Theory]
+	[InlineData("north", 0f)]
+	[InlineData("east", 90f)]
+	public void PlaneOfBestFitFitsTheNodesAndUndoesTheLastOne(string shape, float dipDirection)
 	{
-		using Session s = Imported("north");
+		using Session s = Imported(shape);
 		Text fitness = s.Find("FitnessText").GetComponent<Text>();
 		s.Do("choose ProbeDropdown 4", "choose PointPlaneDropdown 1");
 		foreach (var (e, n) in new[] { (0.5f, 0.5f), (-0.5f, 0.5f), (-0.5f, -0.5f), (0.4f, -0.6f) })
@@ -54,7 +57,7 @@ public class LinesAndPlanesTests
 		PlaneData pd = Session.Samples().Single();
 		Assert.Equal((Probe.BESTFITPLANE, FeatureType.S1), (pd.GetProbeType(), pd.GetFeatureType()));
 		Assert.Equal(30f, pd.GetDip(), 0);
-		Assert.Equal(0f, pd.GetDipDirection() % 360f, 0);
+		Assert.Equal(dipDirection, pd.GetDipDirection() % 360f, 0);
 		Assert.Equal(0, Nodes(s, "PlaneOfBestFitNodes"));
 		Assert.Equal(0, s.Player.Exceptions);
 	}
