@@ -4,8 +4,8 @@ using System.IO;
 using System.Text;
 
 /// <summary>
-/// Writes every sample to a CSV or DXF file that the chooser names. Coordinates are in the model's
-/// own units and axes: the scene position with the import's offset, scale and axis change undone
+/// Writes every sample to a CSV or DXF file that the chooser names. Coordinates are in metres on the
+/// model's own axes: the scene position with the import's offset, scale and axis change undone
 /// (see GPSCoords and ColladaImporter).
 /// </summary>
 public class Export : MonoBehaviour {

@@ -69,8 +69,9 @@ public sealed class Session : IDisposable
 
 	// A 20 m square over x and y from -10 to 10 (east, north), as a 3×3 grid: "east" dips 30° east,
 	// "north" 30° north; "ridge" dips 30° west and east either side of a crest along x = 0, "fold"
-	// 30° south and north either side of a crest along y = 0.
-	public string Site(string name = "site", string shape = "east")
+	// 30° south and north either side of a crest along y = 0. In inches, the vertices are stored moved
+	// and turned back, under nodes that move them by (100, 200, 0) and turn them a quarter about z.
+	public string Site(string name = "site", string shape = "east", bool inches = false)
 	{
 		float t = Mathf.Tan(30f * Mathf.Deg2Rad);
 		var positions = new StringBuilder();
@@ -78,19 +79,20 @@ public sealed class Session : IDisposable
 		for (int j = 0; j < 3; j++)
 			for (int i = 0; i < 3; i++)
 			{
-				int x = 10 * i - 10, y = 10 * j - 10;
+				float x = 10 * i - 10, y = 10 * j - 10;
 				float z = -t * (shape == "east" ? x : shape == "north" ? y : shape == "ridge" ? Mathf.Abs(x) : Mathf.Abs(y));
+				if (inches) (x, y, z) = (y / 0.0254f - 200f, 100f - x / 0.0254f, z / 0.0254f);
 				positions.Append(FormattableString.Invariant($"{x} {y} {z} "));
 				int v = 3 * j + i;
 				if (i < 2 && j < 2) triangles.Append($"{v} {v + 1} {v + 4} {v} {v + 4} {v + 3} ");
 			}
 		string dae = "<?xml version=\"1.0\"?><COLLADA xmlns=\"http://www.collada.org/2005/11/COLLADASchema\" version=\"1.4.1\">"
-			+ "<asset><unit meter=\"1\"/><up_axis>Z_UP</up_axis></asset><library_geometries><geometry id=\"g\" name=\"slope\"><mesh>"
+			+ "<asset><unit meter=\"" + (inches ? "0.0254" : "1") + "\"/><up_axis>Z_UP</up_axis></asset><library_geometries><geometry id=\"g\" name=\"slope\"><mesh>"
 			+ "<source id=\"p\"><float_array id=\"pa\" count=\"27\">" + positions + "</float_array><technique_common>"
 			+ "<accessor source=\"#pa\" count=\"9\" stride=\"3\"><param name=\"X\" type=\"float\"/><param name=\"Y\" type=\"float\"/>"
 			+ "<param name=\"Z\" type=\"float\"/></accessor></technique_common></source><vertices id=\"v\"><input semantic=\"POSITION\" source=\"#p\"/></vertices>"
 			+ "<triangles count=\"8\"><input semantic=\"VERTEX\" source=\"#v\" offset=\"0\"/><p>" + triangles + "</p></triangles></mesh></geometry></library_geometries>"
-			+ "<library_visual_scenes><visual_scene id=\"s\"><node id=\"n\"><instance_geometry url=\"#g\"/></node></visual_scene></library_visual_scenes>"
+			+ "<library_visual_scenes><visual_scene id=\"s\"><node id=\"n\">" + (inches ? "<translate>100 200 0</translate><node><matrix>0 -1 0 0 1 0 0 0 0 0 1 0 0 0 0 1</matrix><instance_geometry url=\"#g\"/></node>" : "<instance_geometry url=\"#g\"/>") + "</node></visual_scene></library_visual_scenes>"
 			+ "<scene><instance_visual_scene url=\"#s\"/></scene></COLLADA>";
 		string kml = "<?xml version=\"1.0\"?><kml xmlns=\"http://earth.google.com/kml/2.1\"><Placemark><Model><altitudeMode>relativeToGround</altitudeMode>"
 			+ "<Location><longitude>151.2</longitude><latitude>-33.9</latitude><altitude>12.5</altitude></Location></Model></Placemark></kml>";

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -48,6 +49,23 @@ public class StartTests
 		s.Do("move " + Session.At(Vector3.zero));
 		Assert.Contains("LiveStatusText: Hover | Dip: 30 DipDirection: 90", s.Screen());
 		Assert.Equal(0, s.Player.Exceptions);
+	}
+
+	// A point and a ruler at the same pixels read the same on the surface stored plainly and in inches under nested, moved and turned nodes.
+	[Fact]
+	public void NodeTransformsAndUnitsPlaceTheModelAsStoredPlainly()
+	{
+		string[] Measure(bool inches)
+		{
+			using var s = new Session();
+			s.Import(s.Site(inches: inches));
+			s.Do("click " + Session.OnModel(0.5f, 0.5f) + " shift", "wait 10", "choose ProbeDropdown 8",
+				"click " + Session.OnModel(-0.8f, 0f) + " shift", "wait 10", "click " + Session.OnModel(0.8f, 0f) + " shift", "wait 10");
+			return Session.Samples().Select(p => p.GetProbeType() == Probe.RULER ? p.annotationLabel.text : Mathf.RoundToInt(p.GetDip()) + " " + Mathf.RoundToInt(p.GetDipDirection())).ToArray();
+		}
+		string[] plain = Measure(false);
+		Assert.Equal("30 90", plain[0]);
+		Assert.Equal(plain, Measure(true));
 	}
 
 	[Fact]

@@ -1,12 +1,14 @@
 // Replacement for the outside COLLADA importer used by FileImport.cs; written for this project.
-// Reads the meshes of a COLLADA 1.4 (.dae) text into an "ImportedColladaScene" GameObject with one
-// child per geometry, each with a MeshFilter and a MeshRenderer.
+// Reads the meshes that the scene's nodes place in a COLLADA 1.4 (.dae) text into an
+// "ImportedColladaScene" GameObject with one child per placed geometry, each with a MeshFilter and a
+// MeshRenderer.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml;
 using UnityEngine;
+using Matrix = System.Numerics.Matrix4x4;
 
 public static class ColladaImporter
 {
@@ -26,13 +28,14 @@ public static class ColladaImporter
 	}
 
 	/// <summary>
-	/// Builds one child per geometry of daeText (triangles and polylist only) under a root with the
-	/// given rotation, scale and position. convertAxes turns COLLADA's right-handed axes into Unity's
-	/// left-handed Y-up ones: Z_UP (x, y, z) becomes (-x, z, -y), any other up axis (-x, y, z). For a
-	/// Z_UP file with x east and y north this puts north at -z and east at -x, the compass PlaneData
-	/// measures dip directions with. The mirror reverses the triangle winding so faces keep their
-	/// front side. Node transforms, instance counts and units of the file are not applied, and the
-	/// last argument is ignored.
+	/// Builds one child per instance_geometry (triangles and polylist only) of the nodes of the
+	/// visual scene that the file's scene names, under a root with the given rotation, scale and
+	/// position. Each geometry is placed by its nodes' transforms composed down the tree (instance_node
+	/// included), then scaled to metres by the asset's unit. convertAxes then turns COLLADA's
+	/// right-handed axes into Unity's left-handed Y-up ones: Z_UP (x, y, z) becomes (-x, z, -y), any
+	/// other up axis (-x, y, z). For a Z_UP file with x east and y north this puts north at -z and east
+	/// at -x, the compass PlaneData measures dip directions with. A mirror, of the axes or of a node,
+	/// reverses the triangle winding so faces keep their front side. The last argument is ignored.
 	/// </summary>
 	public static GameObject Import(string daeText, Quaternion rotation, Vector3 scale, Vector3 position, bool convertAxes, string shaderName)
 	{
@@ -49,62 +52,116 @@ public static class ColladaImporter
 		XmlElement asset = Children(doc.DocumentElement, "asset").FirstOrDefault();
 		XmlElement upAxis = asset != null ? Children(asset, "up_axis").FirstOrDefault() : null;
 		bool zUp = upAxis != null && upAxis.InnerText.Trim() == "Z_UP";
+		XmlElement unit = asset != null ? Children(asset, "unit").FirstOrDefault() : null;
+		float meter = unit != null && unit.HasAttribute("meter") ? float.Parse(unit.GetAttribute("meter"), CultureInfo.InvariantCulture) : 1f;
 
 		GameObject root = new GameObject("ImportedColladaScene");
-		foreach (XmlElement geometry in Descendants(doc.DocumentElement, "geometry")) {
-			List<Vector3> vertices = new List<Vector3>();
-			List<Vector3> normals = new List<Vector3>();
-			List<Vector2> uv = new List<Vector2>();
-			bool hasNormals = true;
-			bool hasUVs = false;
-			foreach (XmlElement mesh in Children(geometry, "mesh")) {
-				foreach (XmlElement primitive in Children(mesh, null)) {
-					if (primitive.LocalName == "triangles" || primitive.LocalName == "polylist") {
-						ReadPrimitive(primitive, ids, vertices, normals, uv, ref hasNormals, ref hasUVs);
-					}
+		foreach (XmlElement scene in Children(doc.DocumentElement, "scene")) {
+			foreach (XmlElement instance in Children(scene, "instance_visual_scene")) {
+				foreach (XmlElement node in Children(Resolve(instance.GetAttribute("url"), ids), "node")) {
+					AddNode(node, Matrix.CreateScale(meter), root, ids, convertAxes, zUp);
 				}
 			}
-			// An empty mesh would still add bounds at the origin to the model, so it is left out.
-			if (vertices.Count == 0) {
-				continue;
-			}
-
-			for (int i = 0; i < vertices.Count; i++) {
-				vertices[i] = ToUnity(vertices[i], convertAxes, zUp);
-				normals[i] = ToUnity(normals[i], convertAxes, zUp);
-			}
-			int[] triangles = new int[vertices.Count];
-			for (int t = 0; t < triangles.Length; t += 3) {
-				// Every corner has its own vertex; the mirror of convertAxes reverses the winding.
-				triangles[t] = t;
-				triangles[t + 1] = convertAxes ? t + 2 : t + 1;
-				triangles[t + 2] = convertAxes ? t + 1 : t + 2;
-			}
-
-			Mesh m = new Mesh();
-			m.vertices = vertices.ToArray();
-			if (hasUVs) {
-				m.uv = uv.ToArray();
-			}
-			m.triangles = triangles;
-			if (hasNormals) {
-				m.normals = normals.ToArray();
-			} else {
-				m.RecalculateNormals();
-			}
-			m.RecalculateBounds();
-
-			string name = geometry.GetAttribute("name");
-			GameObject child = new GameObject(name.Length > 0 ? name : geometry.GetAttribute("id"));
-			child.transform.SetParent(root.transform, false);
-			child.AddComponent<MeshFilter>().mesh = m;
-			child.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
 		}
 
 		root.transform.position = position;
 		root.transform.rotation = rotation;
 		root.transform.localScale = scale;
 		return root;
+	}
+
+	/// <summary>
+	/// Adds the geometries that a node and its child nodes place. System.Numerics matrices act on
+	/// row vectors, so a COLLADA matrix is read transposed and each transform in a node is applied
+	/// before the ones written ahead of it.
+	/// </summary>
+	private static void AddNode(XmlElement node, Matrix parent, GameObject root, Dictionary<string, XmlElement> ids, bool convertAxes, bool zUp)
+	{
+		Matrix local = Matrix.Identity;
+		foreach (XmlElement t in Children(node, null)) {
+			float[] f = t.LocalName == "matrix" || t.LocalName == "translate" || t.LocalName == "rotate" || t.LocalName == "scale" ? ParseFloats(t.InnerText) : null;
+			if (t.LocalName == "matrix") {
+				local = Matrix.Transpose(new Matrix(f[0], f[1], f[2], f[3], f[4], f[5], f[6], f[7], f[8], f[9], f[10], f[11], f[12], f[13], f[14], f[15])) * local;
+			} else if (t.LocalName == "translate") {
+				local = Matrix.CreateTranslation(f[0], f[1], f[2]) * local;
+			} else if (t.LocalName == "rotate") {
+				local = Matrix.CreateFromAxisAngle(System.Numerics.Vector3.Normalize(new System.Numerics.Vector3(f[0], f[1], f[2])), f[3] * Mathf.Deg2Rad) * local;
+			} else if (t.LocalName == "scale") {
+				local = Matrix.CreateScale(f[0], f[1], f[2]) * local;
+			}
+		}
+		Matrix world = local * parent;
+		foreach (XmlElement instance in Children(node, "instance_geometry")) {
+			AddGeometry(Resolve(instance.GetAttribute("url"), ids), world, root, ids, convertAxes, zUp);
+		}
+		foreach (XmlElement child in Children(node, "node")) {
+			AddNode(child, world, root, ids, convertAxes, zUp);
+		}
+		foreach (XmlElement instance in Children(node, "instance_node")) {
+			AddNode(Resolve(instance.GetAttribute("url"), ids), world, root, ids, convertAxes, zUp);
+		}
+	}
+
+	private static void AddGeometry(XmlElement geometry, Matrix world, GameObject root, Dictionary<string, XmlElement> ids, bool convertAxes, bool zUp)
+	{
+		List<Vector3> vertices = new List<Vector3>();
+		List<Vector3> normals = new List<Vector3>();
+		List<Vector2> uv = new List<Vector2>();
+		bool hasNormals = true;
+		bool hasUVs = false;
+		foreach (XmlElement mesh in Children(geometry, "mesh")) {
+			foreach (XmlElement primitive in Children(mesh, null)) {
+				if (primitive.LocalName == "triangles" || primitive.LocalName == "polylist") {
+					ReadPrimitive(primitive, ids, vertices, normals, uv, ref hasNormals, ref hasUVs);
+				}
+			}
+		}
+		// An empty mesh would still add bounds at the origin to the model, so it is left out.
+		if (vertices.Count == 0) {
+			return;
+		}
+
+		Matrix.Invert(world, out Matrix inverse);
+		Matrix normalMatrix = Matrix.Transpose(inverse);
+		for (int i = 0; i < vertices.Count; i++) {
+			vertices[i] = ToUnity(Transform(vertices[i], world, false), convertAxes, zUp);
+			normals[i] = ToUnity(Transform(normals[i], normalMatrix, true), convertAxes, zUp);
+		}
+		bool flip = convertAxes != world.GetDeterminant() < 0f;
+		int[] triangles = new int[vertices.Count];
+		for (int t = 0; t < triangles.Length; t += 3) {
+			// Every corner has its own vertex; a mirror reverses the winding.
+			triangles[t] = t;
+			triangles[t + 1] = flip ? t + 2 : t + 1;
+			triangles[t + 2] = flip ? t + 1 : t + 2;
+		}
+
+		Mesh m = new Mesh();
+		m.vertices = vertices.ToArray();
+		if (hasUVs) {
+			m.uv = uv.ToArray();
+		}
+		m.triangles = triangles;
+		if (hasNormals) {
+			m.normals = normals.ToArray();
+		} else {
+			m.RecalculateNormals();
+		}
+		m.RecalculateBounds();
+
+		string name = geometry.GetAttribute("name");
+		GameObject child = new GameObject(name.Length > 0 ? name : geometry.GetAttribute("id"));
+		child.transform.SetParent(root.transform, false);
+		child.AddComponent<MeshFilter>().mesh = m;
+		child.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+	}
+
+	/// <summary>A point, or a normal (turned and made unit length again), through a node's matrix.</summary>
+	private static Vector3 Transform(Vector3 v, Matrix m, bool normal)
+	{
+		System.Numerics.Vector3 n = new System.Numerics.Vector3(v.x, v.y, v.z);
+		n = normal ? System.Numerics.Vector3.Normalize(System.Numerics.Vector3.TransformNormal(n, m)) : System.Numerics.Vector3.Transform(n, m);
+		return new Vector3(n.X, n.Y, n.Z);
 	}
 
 	/// <summary>
@@ -185,9 +242,8 @@ public static class ColladaImporter
 		if (array == null) {
 			return null;
 		}
-		string[] parts = array.InnerText.Split(SEPARATORS, StringSplitOptions.RemoveEmptyEntries);
 		Source s = new Source();
-		s.values = Array.ConvertAll(parts, t => float.Parse(t, NumberStyles.Float, CultureInfo.InvariantCulture));
+		s.values = ParseFloats(array.InnerText);
 		foreach (XmlElement accessor in Descendants(element, "accessor")) {
 			int.TryParse(accessor.GetAttribute("stride"), NumberStyles.Integer, CultureInfo.InvariantCulture, out s.stride);
 			int.TryParse(accessor.GetAttribute("offset"), NumberStyles.Integer, CultureInfo.InvariantCulture, out s.offset);
@@ -223,6 +279,12 @@ public static class ColladaImporter
 	{
 		XmlElement e;
 		return ids.TryGetValue(url.StartsWith("#") ? url.Substring(1) : url, out e) ? e : null;
+	}
+
+	private static float[] ParseFloats(string text)
+	{
+		string[] parts = text.Split(SEPARATORS, StringSplitOptions.RemoveEmptyEntries);
+		return Array.ConvertAll(parts, t => float.Parse(t, NumberStyles.Float, CultureInfo.InvariantCulture));
 	}
 
 	private static int[] ParseInts(string text)
