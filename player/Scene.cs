@@ -20,7 +20,8 @@ public static class Scene
 	static readonly string[] planar = { "S0", "S1", "S?", "Fault", "Joint", "Vein", "Fold axial plane", "Other" };
 	static readonly string[] linear = { "Intersection", "Fold axis", "Stretching", "L1", "L2", "L3", "Mineral", "Slickenline", "Slickenfibre", "Other" };
 	static readonly string[] lineColours = { "Red", "Blue", "Spring green", "Orange", "Magenta", "Cyan", "Yellow" };
-	static readonly string[] labelColours = { "Cream", "Lime", "Apricot", "Ice" };
+	// TextLabelColourDropdown's value v picks CreateSamplePanelBehaviour.cols[v + 22].
+	static readonly string[] labelColours = { "Flamingo", "Blueberry", "Sage", "Tangerine", "Pink", "Peacock", "Cocoa" };
 	static readonly string[] labelSizes = { "24", "36", "48", "72", "144" };
 
 	public static void Build()
@@ -207,7 +208,7 @@ public static class Scene
 		OrderController order = list.AddComponent<OrderController>();
 		SampleHeadingToggleController[] headings = Headings(list.transform);
 		// The right panel stands behind the menu from the start: a project loaded from the menu
-		// fills the list while the model is still loading (StartItUp needs its heading active).
+		// fills the list while the model is still loading.
 		AssignHeadings(chooser, order, headings);
 
 		// Warnings of the best fit circle.
@@ -590,9 +591,11 @@ public static class Scene
 
 	// A toggle as the scripts read it: child 0 the background, whose child 0 is the check mark
 	// and child 1 the "mixed" mark.
-	static Toggle Tgl(string name, Transform parent, bool isOn, float x, float y)
+	static Toggle Tgl(string name, Transform parent, bool isOn, float x, float y) => ToggleOn(Rect(name, parent, x, y, 12, 12), isOn);
+
+	// A toggle on the object itself: child 0 its background, with the check mark and the mixed mark.
+	static Toggle ToggleOn(RectTransform r, bool isOn)
 	{
-		RectTransform r = Rect(name, parent, x, y, 12, 12);
 		Toggle t = r.gameObject.AddComponent<Toggle>();
 		Image background = Image("Background", r, 0, 0, 12, 12);
 		Image check = Image("Checkmark", background.transform, 0, 0, 12, 12);
@@ -674,7 +677,7 @@ public static class Scene
 		"LinearFeatures", "Intersection", "FoldAxis", "Stretching", "L1", "L2", "L3", "Mineral", "Slickenline", "Slickenfibre", "OtherLineation",
 		"MultiLine", "TextLabel", "Ruler", "Hotspot", "BFC" };
 
-	// The list's headings, each with its toggle.
+	// The list's headings, each a toggle, hidden until their first sample.
 	static SampleHeadingToggleController[] Headings(Transform list)
 	{
 		string[] names = headingFields.Select(f => f == "MultiLine" ? "MultiLineFeatures" : f).ToArray();
@@ -686,8 +689,9 @@ public static class Scene
 		{
 			RectTransform r = Rect(names[i], list, 0, 0, 170, 12);
 			headings[i] = r.gameObject.AddComponent<SampleHeadingToggleController>();
-			Tgl("Toggle", r, true, 0, 0);
+			ToggleOn(r, true);
 			Label("Title", r, titles[i], 14, 0, 150, 12);
+			r.gameObject.SetActive(false);
 		}
 		for (int i = 0; i < names.Length; i++)
 		{

@@ -132,9 +132,14 @@ public class SamplingTests
 	public void DeleteButtonAndBackspaceRemoveTheSelectedSampleAndHideTheEmptiedHeadings()
 	{
 		using Session s = Imported();
-		s.Do("doubleclick " + Session.OnModel(0.5f, 0.5f), "wait 10",
-			"choose PointPlaneDropdown 3", "doubleclick " + Session.OnModel(-0.5f, -0.5f), "wait 10", "move 1200 700");
-		PlaneData s0 = Session.Samples()[0], fault = Session.Samples()[1];
+		Assert.DoesNotContain("\n# ", s.Screen());
+		s.Do("doubleclick " + Session.OnModel(0.5f, 0.5f), "wait 10", "move 1200 700");
+		PlaneData s0 = Session.Samples()[0];
+		Assert.Contains("\n# PlanarFeatures [on]\n# S0 [on]\n  - ", s.Screen());
+		s.Do("toggle S0 off");
+		Assert.False(s0.gameObject.activeSelf);
+		s.Do("toggle S0 on", "choose PointPlaneDropdown 3", "doubleclick " + Session.OnModel(-0.5f, -0.5f), "wait 10", "move 1200 700");
+		PlaneData fault = Session.Samples()[1];
 		GameObject faultPole = fault.sb.stereoNetPointInstance;
 
 		s.Do("press SampleElement(Clone)#2", "press DeleteButton", "wait 1");
@@ -166,12 +171,12 @@ public class SamplingTests
 		Assert.False(all.isOn);
 		Assert.True(Mixed(all.gameObject));
 
-		s.Do("toggle S0/Toggle on");
+		s.Do("toggle S0 on");
 		Assert.True(a.gameObject.activeSelf);
 		Assert.True(all.isOn);
 		s.Do("toggle ShowAllToggle off");
 		Assert.False(a.gameObject.activeSelf || b.gameObject.activeSelf);
-		Assert.False(s.Find("PlanarFeatures/Toggle").GetComponent<Toggle>().isOn);
+		Assert.False(s.Find("PlanarFeatures").GetComponent<Toggle>().isOn);
 		s.Do("toggle ShowAllToggle on", "toggle SampleElement(Clone)#2/Toggles/GreatCircleToggle on");
 		StereoNetPointBehaviour net = b.sb.stereoNetPointInstance.GetComponent<StereoNetPointBehaviour>();
 		Assert.True(net.greatCircle.activeSelf && !net.point.activeSelf);

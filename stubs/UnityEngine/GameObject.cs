@@ -115,7 +115,8 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
-			T[] all = GetComponentsInChildren<T>(includeInactive);
+			// The object itself is searched whatever its state; only inactive children are skipped.
+			T[] all = includeInactive || activeInHierarchy ? GetComponentsInChildren<T>(includeInactive) : GetComponents<T>();
 			return all.Length > 0 ? all[0] : default;
 		}
 
