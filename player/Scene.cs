@@ -336,12 +336,9 @@ public static class Scene
 		FileChooser fileChooser = dialog.AddComponent<FileChooser>();
 		fileChooser.titleText = Label("Title", dialog.transform, "", 5, 262, 390, 14);
 		fileChooser.directoryText = Label("Directory", dialog.transform, "", 5, 246, 390, 14);
-		fileChooser.listContent = Rect("List", dialog.transform, 5, 40, 390, 200);
 		fileChooser.fileInput = Field("FileName", dialog.transform, 5, 22, 390, 14);
-		Btn("Up", dialog.transform, "Up", fileChooser.Up, 5, 3);
 		Btn("OK", dialog.transform, "OK", fileChooser.OK, 260, 3);
 		Btn("Cancel", dialog.transform, "Cancel", fileChooser.Cancel, 330, 3);
-		fileChooser.entryPrefab = Prefab(Btn("Entry", null, "", null, 0, 0, 390, 12).gameObject);
 		dialog.SetActive(false);
 		GameObject missing = Panel("MissingPanel", ui, 160, 150, 320, 60).gameObject;
 		Label("Message", missing.transform, "", 5, 30, 310, 24);
