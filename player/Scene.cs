@@ -14,7 +14,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class Scene
 {
-	public const int RayCasts = 8, Model = 9;
+	public const int RayCasts = 8;
 
 	static readonly string[] probes = { "Point", "Multiple", "Neighbour", "Lineation", "Plane of best fit", "Multi-line", "Text label", "Best fit circle", "Ruler", "Hotspot" };
 	static readonly string[] planar = { "S0", "S1", "S?", "Fault", "Joint", "Vein", "Fold axial plane", "Other" };

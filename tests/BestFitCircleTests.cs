@@ -32,7 +32,7 @@ public class BestFitCircleTests
 
 		PlaneData circle = Circle();
 		Assert.Equal(90f, circle.GetDip(), 0);
-		Assert.Equal(0f, Mathf.DeltaAngle(0f, circle.GetDipDirection()) % 180f, 0);
+		Assert.Equal(0f, Mathf.Sin(circle.GetDipDirection() * Mathf.Deg2Rad), 2);
 		Assert.All(planes, p => Assert.Equal(0f, Vector3.Dot(p.transform.forward, circle.transform.forward), 2));
 		StereoNetPointBehaviour net = circle.sb.stereoNetPointInstance.GetComponent<StereoNetPointBehaviour>();
 		Assert.True(net.greatCircle.activeSelf && circle.sb.greatCircleToggle.isOn && !circle.sb.greatCircleToggle.interactable);

@@ -21,7 +21,7 @@ public class CameraAndSettingsTests
 	public void KeysRotatePanAndZoomTheViewAndTheStatusFollows()
 	{
 		using Session s = Imported();
-		Transform rig = Object.FindObjectOfType<CameraControls>().transform, cam = Camera.main.transform;
+		Transform rig = s.Find("CameraRig").GetComponent<CameraControls>().transform, cam = Camera.main.transform;
 		Assert.Equal(new Vector3(4.2f, 28.5f, 9f), rig.position);
 		Vector2 icon = s.Find("StereoNetCamPoint").GetComponent<RectTransform>().anchoredPosition;
 
@@ -45,7 +45,7 @@ public class CameraAndSettingsTests
 	public void MouseDragsRotateAndPanAndTheWheelZooms()
 	{
 		using Session s = Imported();
-		Transform rig = Object.FindObjectOfType<CameraControls>().transform, cam = Camera.main.transform;
+		Transform rig = s.Find("CameraRig").GetComponent<CameraControls>().transform, cam = Camera.main.transform;
 		Quaternion turned = rig.rotation;
 		s.Do("drag left 400 300 450 300");
 		Assert.NotEqual(turned, rig.rotation);
@@ -86,7 +86,7 @@ public class CameraAndSettingsTests
 		string folder = Session.NewFolder();
 		using (Session s = Imported(folder))
 		{
-			CameraControls controls = Object.FindObjectOfType<CameraControls>();
+			CameraControls controls = s.Find("CameraRig").GetComponent<CameraControls>();
 			s.Do("press MenuButton", "press Settings", "slide MouseNavigationSensitivity 3");
 			Assert.Equal(200f, controls.mouseRotationSpeed, 2);
 			s.Do("slide MouseNavigationSensitivity 9");
@@ -127,7 +127,7 @@ public class CameraAndSettingsTests
 			Assert.False(s.Find("StereoNet").activeSelf);
 			Assert.StartsWith("To rotate the camera, click and drag mouse or use W, S, A, D, Q and E.", Text(s, "InstructionsText").text);
 			Assert.Equal(2f, s.Find("PoleSize").GetComponent<Slider>().value);
-			Assert.Equal(12f, Object.FindObjectOfType<RayCaster>().spread);
+			Assert.Equal(12f, s.Find("Managers").GetComponent<RayCaster>().spread);
 		}
 		Session.Delete(folder);
 	}

@@ -61,7 +61,7 @@ public class SamplingTests
 		using Session s = Imported(ridge: true);
 		s.Do("choose ProbeDropdown 1", "doubleclick " + Session.OnModel(0.3f, 0f), "wait 10");
 		s.Do("press MenuButton", "press Settings", "slide MultipleSpread 20", "press ResumeFromSettings");
-		Assert.Equal(20f, Object.FindObjectOfType<RayCaster>().spread);
+		Assert.Equal(20f, s.Find("Managers").GetComponent<RayCaster>().spread);
 		s.Do("doubleclick " + Session.OnModel(0.3f, 0f), "wait 10");
 
 		PlaneData[] samples = Session.Samples();
@@ -100,7 +100,7 @@ public class SamplingTests
 		s.Do("move 1200 700", "press SampleElement(Clone)#1");
 		Assert.True(samples[0].sb.GetComponent<Toggle>().isOn);
 		Assert.Equal(1.65f, PoleObject(samples[0].sb).transform.localScale.x, 3);
-		CameraControls camera = Object.FindObjectOfType<CameraControls>();
+		CameraControls camera = s.Find("CameraRig").GetComponent<CameraControls>();
 		Assert.Equal(samples[0].transform.position, camera.lerpTarget);
 
 		s.Do("wait 60");

@@ -33,7 +33,7 @@ public class SaveLoadTests
 
 	// What a sample is, as the list and the scene show it.
 	static string[] Describe() => Session.Samples().Select(p => string.Join(" ", p.GetProbeType(),
-		Mathf.RoundToInt(p.GetDip()), Mathf.RoundToInt(p.GetDipDirection()), p.sb.onOffToggle.isOn, p.sb.greatCircleToggle.isOn,
+		Mathf.Round(p.GetDip()), Mathf.Round(p.GetDipDirection()), p.sb.onOffToggle.isOn, p.sb.greatCircleToggle.isOn,
 		p.annotationLabel != null ? p.annotationLabel.text : "", p.GetUrl(), p.sb.typeText.text.Trim(), p.sb.nameText.text,
 		// The file keeps a colour without its alpha.
 		p.transform.position.ToString("F3"), ((Vector3)(Vector4)p.colour).ToString("F3"))).OrderBy(x => x).ToArray();

@@ -53,7 +53,7 @@ public sealed class Session : IDisposable
 	public static string At(Vector3 world) => Pixel(Camera.main.WorldToScreenPoint(world));
 
 	// A UI object's position is already in screen pixels.
-	public static string Pixel(Vector3 p) => Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
+	public static string Pixel(Vector3 p) => Mathf.Round(p.x) + " " + Mathf.Round(p.y);
 
 	// The screen point over the model at a fraction of its half-width east and half-length north
 	// of its centre (from -1 to 1), found by a ray from above.
@@ -65,7 +65,7 @@ public sealed class Session : IDisposable
 		return At(hit.point);
 	}
 
-	public static PlaneData[] Samples() => UnityEngine.Object.FindObjectOfType<SampleOrder>().GetComponentsInChildren<PlaneData>(true);
+	public static PlaneData[] Samples() => GameObject.Find("Samples").GetComponentsInChildren<PlaneData>(true);
 
 	// A 20 m square over x and y from -10 to 10 (east, north), as a 3×3 grid: "east" dips 30° east,
 	// "north" 30° north; "ridge" dips 30° west and east either side of a crest along x = 0, "fold"

@@ -36,7 +36,7 @@ public class StartTests
 		Assert.Equal(6f, b.size.magnitude, 3);
 		Assert.True(b.center.magnitude < 1e-3f);
 		Assert.Equal(LayerMask.NameToLayer("Model"), model.GetComponentInChildren<MeshCollider>().gameObject.layer);
-		GPSCoords gps = Object.FindObjectOfType<GPSCoords>();
+		GPSCoords gps = s.Find("Model").GetComponent<GPSCoords>();
 		Assert.Equal(151.2, gps.longitude);
 		Assert.Equal(-33.9, gps.latitude);
 		Assert.True(Directory.Exists(Path.Combine(s.Folder, "output", "site")));
@@ -61,7 +61,7 @@ public class StartTests
 			s.Import(s.Site(inches: inches));
 			s.Do("click " + Session.OnModel(0.5f, 0.5f) + " shift", "wait 10", "choose ProbeDropdown 8",
 				"click " + Session.OnModel(-0.8f, 0f) + " shift", "wait 10", "click " + Session.OnModel(0.8f, 0f) + " shift", "wait 10");
-			return Session.Samples().Select(p => p.GetProbeType() == Probe.RULER ? p.annotationLabel.text : Mathf.RoundToInt(p.GetDip()) + " " + Mathf.RoundToInt(p.GetDipDirection())).ToArray();
+			return Session.Samples().Select(p => p.GetProbeType() == Probe.RULER ? p.annotationLabel.text : Mathf.Round(p.GetDip()) + " " + Mathf.Round(p.GetDipDirection())).ToArray();
 		}
 		string[] plain = Measure(false);
 		Assert.Equal("30 90", plain[0]);

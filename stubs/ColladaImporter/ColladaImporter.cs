@@ -47,7 +47,7 @@ public static class ColladaImporter
 		// COLLADA urls are "#id".
 		Dictionary<string, XmlElement> ids = new Dictionary<string, XmlElement>();
 		foreach (XmlNode n in doc.SelectNodes("//*[@id]")) {
-			ids.TryAdd(((XmlElement)n).GetAttribute("id"), (XmlElement)n);
+			ids[((XmlElement)n).GetAttribute("id")] = (XmlElement)n;
 		}
 		XmlElement asset = Children(doc.DocumentElement, "asset").FirstOrDefault();
 		XmlElement upAxis = asset != null ? Children(asset, "up_axis").FirstOrDefault() : null;
@@ -208,9 +208,6 @@ public static class ColladaImporter
 		int[] vcount = vcountElement != null ? ParseInts(vcountElement.InnerText) : Enumerable.Repeat(3, corners / 3).ToArray();
 		int first = 0;
 		foreach (int count in vcount) {
-			if (first + count > corners) {
-				break;
-			}
 			for (int k = 2; k < count; k++) {
 				foreach (int corner in new int[] { first, first + k - 1, first + k }) {
 					int c = corner * stride;

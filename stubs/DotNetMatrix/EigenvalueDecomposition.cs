@@ -1,6 +1,5 @@
 // Replacement for the outside DotNetMatrix library used by PlaneOfBestFit.cs; written for this project.
 // The eigen decomposition of a square matrix, worked out by MathNet.Numerics.
-using System;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.LinearAlgebra.Factorization;
 
@@ -20,9 +19,6 @@ namespace DotNetMatrix
 		public EigenvalueDecomposition(GeneralMatrix a)
 		{
 			Matrix<double> values = a.Values;
-			if (values.RowCount != values.ColumnCount) {
-				throw new ArgumentException("Matrix must be square.");
-			}
 			Evd<double> evd = values.Evd();
 			realEigenvalues = new double[values.RowCount];
 			for (int i = 0; i < realEigenvalues.Length; i++) {

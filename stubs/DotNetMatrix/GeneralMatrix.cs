@@ -49,32 +49,23 @@ namespace DotNetMatrix
 
 		public static GeneralMatrix operator -(GeneralMatrix a, GeneralMatrix b)
 		{
-			if (a.m.RowCount != b.m.RowCount || a.m.ColumnCount != b.m.ColumnCount) {
-				throw new ArgumentException("Matrix dimensions must agree.");
-			}
 			return new GeneralMatrix(a.m - b.m);
 		}
 
 		/// <summary>
-		/// X with this · X = B. A square matrix is solved by LU with partial pivoting and throws
-		/// when it is exactly singular (a zero pivot), as happens in PlaneOfBestFit when every
-		/// centred x, or every y, is zero. Any other shape gives the least-squares solution by QR.
+		/// X with this · X = B, for a square matrix: LU with partial pivoting, throwing when it is
+		/// exactly singular (a zero pivot), as happens in PlaneOfBestFit when every centred x, or
+		/// every z, is zero.
 		/// </summary>
 		public GeneralMatrix Solve(GeneralMatrix B)
 		{
-			if (B.m.RowCount != m.RowCount) {
-				throw new ArgumentException("Matrix row dimensions must agree.");
-			}
-			if (m.RowCount == m.ColumnCount) {
-				var lu = m.LU();
-				for (int i = 0; i < m.RowCount; i++) {
-					if (lu.U[i, i] == 0.0) {
-						throw new InvalidOperationException("Matrix is singular.");
-					}
+			var lu = m.LU();
+			for (int i = 0; i < m.RowCount; i++) {
+				if (lu.U[i, i] == 0.0) {
+					throw new InvalidOperationException("Matrix is singular.");
 				}
-				return new GeneralMatrix(lu.Solve(B.m));
 			}
-			return new GeneralMatrix(m.QR().Solve(B.m));
+			return new GeneralMatrix(lu.Solve(B.m));
 		}
 
 		/// <summary>Eigenvalues and eigenvectors of this square matrix.</summary>

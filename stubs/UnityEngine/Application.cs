@@ -61,15 +61,8 @@ namespace UnityEngine
 				string text = p.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(p.Value, CultureInfo.InvariantCulture);
 				sb.Append(type).Append('\t').Append(Escape(p.Key)).Append('\t').Append(Escape(text)).Append('\n');
 			}
-			try
-			{
-				Directory.CreateDirectory(Application.dataPath);
-				File.WriteAllText(FilePath, sb.ToString());
-			}
-			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
-			{
-				Debug.LogWarning("PlayerPrefs could not be saved: " + e.Message);
-			}
+			Directory.CreateDirectory(Application.dataPath);
+			File.WriteAllText(FilePath, sb.ToString());
 		}
 
 		static void Load()
@@ -109,7 +102,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) => Console.Out.WriteLine(Text(message));
-		public static void LogWarning(object message) => Log(message);
 		public static void LogError(object message) => Log(message);
 		public static void LogException(Exception exception) => Log(exception);
 

@@ -83,10 +83,6 @@ namespace UnityEngine.EventSystems
 				systems.RemoveAll(s => s == null);
 				return systems.Count > 0 ? systems[0] : null;
 			}
-			set
-			{
-				if (systems.Remove(value)) systems.Insert(0, value);
-			}
 		}
 
 		protected override void OnEnable()
@@ -107,7 +103,7 @@ namespace UnityEngine.EventSystems
 		{
 			raycastResults.Clear();
 			var hits = new List<Graphic>();
-			foreach (GameObject root in Host.RootObjects) Collect(root.transform, eventData.position, true, hits);
+			foreach (GameObject root in Host.RootObjects) Collect(root.transform, eventData.position, hits);
 			for (int i = hits.Count - 1; i >= 0; i--)
 			{
 				raycastResults.Add(new RaycastResult
@@ -117,21 +113,16 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		static void Collect(Transform t, Vector2 point, bool raycastable, List<Graphic> hits)
+		static void Collect(Transform t, Vector2 point, List<Graphic> hits)
 		{
 			GameObject go = t.gameObject;
 			if (!go.activeSelf) return;
 			foreach (Canvas canvas in go.GetComponents<Canvas>())
 				if (!canvas.enabled || canvas.renderMode == RenderMode.WorldSpace) return;
-			foreach (CanvasGroup group in go.GetComponents<CanvasGroup>())
-			{
-				if (!group.enabled) continue;
-				raycastable = group.blocksRaycasts && (raycastable || group.ignoreParentGroups);
-			}
 			Graphic g = go.GetComponent<Graphic>();
-			if (raycastable && g != null && g.enabled && g.raycastTarget && g.transform is RectTransform rt && Contains(rt, point))
+			if (g != null && g.enabled && g.raycastTarget && g.transform is RectTransform rt && Contains(rt, point))
 				hits.Add(g);
-			for (int i = 0; i < t.childCount; i++) Collect(t.GetChild(i), point, raycastable, hits);
+			for (int i = 0; i < t.childCount; i++) Collect(t.GetChild(i), point, hits);
 		}
 
 		static bool Contains(RectTransform rt, Vector2 p)

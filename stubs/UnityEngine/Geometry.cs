@@ -9,13 +9,10 @@ namespace UnityEngine
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-
-        // Setting a min edge moves it and keeps the opposite edge where it was.
-        public float xMin { get => MathF.Min(x, x + width); set { float oldMax = xMax; x = value; width = oldMax - x; } }
-        public float yMin { get => MathF.Min(y, y + height); set { float oldMax = yMax; y = value; height = oldMax - y; } }
-        public float xMax { get => MathF.Max(x, x + width); set => width = value - x; }
-        public float yMax { get => MathF.Max(y, y + height); set => height = value - y; }
+        public float xMin => MathF.Min(x, x + width);
+        public float yMin => MathF.Min(y, y + height);
+        public float xMax => MathF.Max(x, x + width);
+        public float yMax => MathF.Max(y, y + height);
 
         // Min edges are inside, max edges are outside.
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
@@ -32,7 +29,7 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; m_Direction = direction.normalized; }
 
         public Vector3 origin;
-        public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
+        public Vector3 direction => m_Direction;
     }
 
     // The plane holds the points p with Dot(normal, p) + distance == 0.
@@ -43,7 +40,7 @@ namespace UnityEngine
 
         public Plane(Vector3 inNormal, Vector3 inPoint) { m_Normal = inNormal.normalized; distance = -Vector3.Dot(m_Normal, inPoint); }
 
-        public Vector3 normal { get => m_Normal; set => m_Normal = value; }
+        public Vector3 normal => m_Normal;
 
         public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + distance;
     }
@@ -54,9 +51,9 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
-        public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
-        public Vector3 min { get => center - extents; set => SetMinMax(value, max); }
-        public Vector3 max { get => center + extents; set => SetMinMax(min, value); }
+        public Vector3 size => extents * 2f;
+        public Vector3 min => center - extents;
+        public Vector3 max => center + extents;
 
         public void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
         public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
@@ -86,7 +83,6 @@ namespace UnityEngine
 
         // Halves round to the even neighbour, as in Unity.
         public static float Round(float f) => MathF.Round(f);
-        public static int RoundToInt(float f) => (int)MathF.Round(f);
         public static float Floor(float f) => MathF.Floor(f);
 
         // 1 for zero and positive numbers, -1 for negative ones.
@@ -97,14 +93,5 @@ namespace UnityEngine
         public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
 
         public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
-
-        public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-
-        // Shortest signed difference between two angles in degrees, in [-180, 180].
-        public static float DeltaAngle(float current, float target)
-        {
-            float d = Repeat(target - current, 360f);
-            return d > 180f ? d - 360f : d;
-        }
     }
 }

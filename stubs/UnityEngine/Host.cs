@@ -45,7 +45,6 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.BeginFrame();
-			Input.BeginFrame();
 			MonoBehaviour[] list = behaviours.ToArray();
 			foreach (MonoBehaviour b in list)
 			{

@@ -77,8 +77,6 @@ namespace UnityEngine
 		public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
 		// host: sets an axis for this frame (reset to 0 by EndFrame).
 		public static void SetAxis(string axisName, float value) => axes[axisName] = value;
-		// host: called by Host.Frame before the scripts run.
-		public static void BeginFrame() { }
 		// host: called by Host.Frame after the frame; what is held now is "before" for the next frame.
 		public static void EndFrame()
 		{
@@ -102,24 +100,20 @@ namespace UnityEngine
 
 	public class Event
 	{
-		static Event hostEvent;
-
 		public EventType type = EventType.Layout;
 		public KeyCode keyCode;
 		public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
 
-		// The first key pressed this frame as a KeyDown event, else a Layout event; the host may set it.
+		// The first key pressed this frame as a KeyDown event, else a Layout event.
 		public static Event current
 		{
 			get
 			{
-				if (hostEvent != null) return hostEvent;
 				List<KeyCode> down = Input.KeysDownThisFrame();
 				if (down.Count == 0) return new Event();
 				KeyCode k = down[0];
 				return new Event { type = EventType.KeyDown, keyCode = k };
 			}
-			set => hostEvent = value;
 		}
 	}
 
@@ -127,18 +121,15 @@ namespace UnityEngine
 	{
 		public static float deltaTime => 1f / 30f;
 		public static float time { get; private set; }
-		public static int frameCount { get; private set; }
 
 		// host: called by Host.Frame at the start of each frame.
 		public static void BeginFrame()
 		{
-			frameCount++;
 			time += deltaTime;
 		}
 		// host: back to the start.
 		public static void Reset()
 		{
-			frameCount = 0;
 			time = 0f;
 		}
 	}

@@ -48,23 +48,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) => Host.ScheduleDestroy(obj, 0f);
 
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			foreach (T t in FindObjectsOfType<T>()) return t;
-			return null;
-		}
-
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			var found = new List<T>();
-			foreach (Object o in live)
-			{
-				if (o is T t && (!(o is Component c) || c.gameObject.activeInHierarchy) && (!(o is GameObject g) || g.activeInHierarchy))
-					found.Add(t);
-			}
-			return found.ToArray();
-		}
-
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate(original, null, false, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate(original, null, false, new Pose(position, rotation));
 

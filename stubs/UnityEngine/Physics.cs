@@ -5,13 +5,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
-
 	public class Collider : Component
 	{
 		bool enabledValue = true;
 		public bool enabled { get => enabledValue; set => enabledValue = value; }
-		public bool isTrigger;
 
 		internal virtual bool RaycastNearest(Ray ray, float maxDistance, ref RaycastHit hit) => false;
 	}
@@ -127,22 +124,20 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public static bool queriesHitTriggers = true;
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-			Cast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
+			Cast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
 
-		static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction qti)
+		static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			hitInfo = new RaycastHit();
 			if (direction.sqrMagnitude == 0f || maxDistance < 0f) return false;
 			var ray = new Ray(origin, direction);
-			bool triggers = qti == QueryTriggerInteraction.Collide || qti == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
 			bool any = false;
 			foreach (Object o in Object.AllLive)
 			{
 				if (!(o is Collider c) || c.destroyed || !c.enabled || c.gameObject == null || !c.gameObject.activeInHierarchy) continue;
-				if ((layerMask & (1 << c.gameObject.layer)) == 0 || c.isTrigger && !triggers) continue;
+				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				any |= c.RaycastNearest(ray, maxDistance, ref hitInfo);
 			}
 			return any;

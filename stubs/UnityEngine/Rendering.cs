@@ -152,14 +152,12 @@ namespace UnityEngine
 	{
 		Dictionary<string, object> properties = new Dictionary<string, object>();
 		public Shader shader;
-		public int renderQueue = 2000;
 
 		Material() { }
 		public Material(Shader shader) { this.shader = shader; name = ""; }
 		public Material(Material source)
 		{
 			shader = source.shader;
-			renderQueue = source.renderQueue;
 			name = source.name;
 			foreach (var p in source.properties) properties[p.Key] = p.Value;
 		}

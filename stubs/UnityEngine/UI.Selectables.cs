@@ -19,23 +19,7 @@ namespace UnityEngine.UI
 			set => m_Interactable = value;
 		}
 
-		// Unity's rule: interactable, and no enabled CanvasGroup above (up to one that ignores its
-		// parents) says otherwise.
-		public virtual bool IsInteractable()
-		{
-			if (!m_Interactable) return false;
-			for (Transform t = transform; t != null; t = t.parent)
-			{
-				bool stop = false;
-				foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
-				{
-					if (g.enabled && !g.interactable) return false;
-					stop |= g.ignoreParentGroups;
-				}
-				if (stop) break;
-			}
-			return true;
-		}
+		public virtual bool IsInteractable() => m_Interactable;
 
 		// What a user's click, drag or typing needs: an active, enabled and interactable control.
 		protected bool Usable => IsActive() && IsInteractable();
@@ -319,12 +303,10 @@ namespace UnityEngine.UI
 	public class InputField : Selectable
 	{
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
-		[Serializable] public class SubmitEvent : UnityEvent<string> { }
 
 		string m_Text = "";
 		Text m_TextComponent;
 		OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-		SubmitEvent m_OnEndEdit = new SubmitEvent();
 
 		public OnChangeEvent onValueChanged
 		{
@@ -344,13 +326,11 @@ namespace UnityEngine.UI
 			set => SetText(value, true);
 		}
 
-		// host: a user types the whole text into the field and leaves it: onValueChanged (if it
-		// changed), then onEndEdit.
+		// host: a user types the whole text into the field: onValueChanged, if it changed.
 		public void Type(string input)
 		{
 			if (!Usable) return;
 			SetText(input, true);
-			m_OnEndEdit.Invoke(m_Text);
 		}
 
 		void SetText(string input, bool sendCallback)

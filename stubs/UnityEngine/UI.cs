@@ -1,5 +1,5 @@
 // Part of a plain stand-in for the Unity engine, written for this project: the UI graphics (Graphic,
-// Image, Text), Canvas, CanvasGroup and CanvasScaler. They keep what is set on them and draw nothing.
+// Image, Text), Canvas and CanvasScaler. They keep what is set on them and draw nothing.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -15,12 +15,6 @@ namespace UnityEngine
 		internal override void OnAddedToGameObject() => UI.Graphic.EnsureRectTransform(gameObject);
 	}
 
-	public sealed class CanvasGroup : Behaviour
-	{
-		public bool interactable = true;
-		public bool blocksRaycasts = true;
-		public bool ignoreParentGroups;
-	}
 }
 
 namespace UnityEngine.UI
