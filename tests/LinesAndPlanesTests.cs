@@ -63,13 +63,13 @@ public class LinesAndPlanesTests
 	}
 
 	[Fact]
-	public void ScatteredNodesAreNotAGoodFitAndAnotherProbeClearsThem()
+	public void ScatteredNodesAreAPoorFitAndAnotherProbeClearsThem()
 	{
 		using Session s = Imported("fold");
 		s.Do("choose ProbeDropdown 4");
 		foreach (var (e, n) in new[] { (0.5f, 0.6f), (-0.5f, 0.6f), (-0.5f, -0.6f), (0.5f, -0.6f), (0f, 0f) })
 			s.Do("doubleclick " + Session.OnModel(e, n), "wait 10");
-		Assert.NotEqual("Good", s.Find("FitnessText").GetComponent<Text>().text);
+		Assert.Equal("Poor", s.Find("FitnessText").GetComponent<Text>().text);
 
 		s.Do("choose ProbeDropdown 0", "wait 1");
 		Assert.Equal(0, Nodes(s, "PlaneOfBestFitNodes"));

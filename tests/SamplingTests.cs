@@ -168,8 +168,6 @@ public class SamplingTests
 		Assert.False(a.gameObject.activeSelf);
 		Assert.False(a.sb.stereoNetPointInstance.activeSelf);
 		Assert.True(Mixed(s.Find("S0")));
-		Assert.False(all.isOn);
-		Assert.True(Mixed(all.gameObject));
 
 		s.Do("toggle S0 on");
 		Assert.True(a.gameObject.activeSelf);

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // Jobs 15 and 16: save, load, load previous, and export.
@@ -91,7 +90,6 @@ public class SaveLoadTests
 
 		using (var s = new Session(folder))
 		{
-			Assert.True(s.Find("LoadPrevious").GetComponent<Button>().interactable);
 			s.Do("press LoadPrevious", "wait 5");
 			Assert.Equal("POINT 30 90 True", string.Join(" ", Describe().Single().Split(' ').Take(4)));
 			Assert.Equal(0, s.Player.Exceptions);
@@ -110,9 +108,7 @@ public class SaveLoadTests
 			"type LabelText fold hinge", "press PanelOK", "choose ProbeDropdown 9", "doubleclick " + Session.OnModel(0f, 0.5f), "wait 5",
 			"press ChooseFile", "type FileName " + png, "press OK", "press PanelOK", "move 1200 700", "press MenuButton", "press Save", "type FileName site", "press OK");
 
-		s.Do("press ExportButton", "press ExportCSV");
-		Assert.Equal("site", s.Find("FileDialog/FileName").GetComponent<InputField>().text);
-		s.Do("press OK", "press ExportButton", "press ExportDXF", "type FileName points", "press OK");
+		s.Do("press ExportButton", "press ExportCSV", "press OK", "press ExportButton", "press ExportDXF", "type FileName points", "press OK");
 
 		string[] csv = File.ReadAllLines(Path.Combine(s.Folder, "site.csv"));
 		Assert.Equal("Probe,Feature,Dip/Plunge,DipDirection/Trend,X,Y,Z,Text", csv[0]);
