@@ -614,7 +614,7 @@ public class SampleButtonIndexChooser : MonoBehaviour
     /// <summary>
     /// Hides headings for a group that is about to empty. It must be called while the entry being
     /// removed is still in the hierarchy. A group with one entry left has its marker at k, the
-    /// entry at k+1 and the next marker at k+2. Returns false as soon as a checked group still has
+    /// entry at k+1 and the next marker at k+2. Returns false when the sample's own group still has
     /// other entries.
     /// </summary>
     public bool CheckHeading(PlaneData pd)
@@ -665,7 +665,6 @@ public class SampleButtonIndexChooser : MonoBehaviour
                 if (LinearFeatures.GetSiblingIndex() + 12 == MultiLine.GetSiblingIndex()) {
                     LinearFeaturesHeading.SetActive(false);
                 }
-                else return false;
                 switch (pd.GetFeatureType())
                 {
                     case FeatureType.INTERSECTION:
@@ -747,7 +746,6 @@ public class SampleButtonIndexChooser : MonoBehaviour
                 if (PlanarFeatures.GetSiblingIndex() + 10 == LinearFeatures.GetSiblingIndex()) {
                     PlanarFeaturesHeading.SetActive(false);
                 }
-                else return false;
                 switch (pd.GetFeatureType())
                 {
                     case FeatureType.S0:

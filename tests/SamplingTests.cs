@@ -144,7 +144,7 @@ public class SamplingTests
 
 		s.Do("press SampleElement(Clone)#2", "press DeleteButton", "wait 1");
 		Assert.True(fault == null && faultPole == null);
-		Assert.True(s.Find("S0").activeSelf && s.Find("PlanarFeatures").activeSelf);
+		Assert.True(s.Find("S0").activeSelf && s.Find("PlanarFeatures").activeSelf && !s.Find("Fault").activeSelf);
 
 		// Its neighbour is selected; the last planar sample takes the planar heading and its own
 		// feature's heading with it.
