@@ -217,11 +217,7 @@ public class Player
 	static void Guard(Action call)
 	{
 		try { call(); }
-		catch (Exception e)
-		{
-			Host.Exceptions.Add(e);
-			Debug.LogException(e);
-		}
+		catch (Exception e) { Host.Report(e); }
 	}
 
 	GameObject Named(string name)

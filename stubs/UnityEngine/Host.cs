@@ -92,7 +92,8 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Report(e.InnerException); }
 		}
 
-		internal static void Report(Exception e)
+		// host: records and logs an exception a script threw.
+		public static void Report(Exception e)
 		{
 			Exceptions.Add(e);
 			Debug.LogException(e);
