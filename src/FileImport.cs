@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using System.IO;
+using System.Globalization;
 using System.Xml;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Core;
@@ -131,7 +132,8 @@ public class FileImport : MonoBehaviour
 			panelInstance.SetActive(true);
 			panelInstance.GetComponentInChildren<Text>().text = "Missing .kmz file " + path;
 			// The chosen file is loaded without clearing samples or the best-fit circle, unlike
-			// BeginNewModel.
+			// BeginNewModel. The listener of an earlier missing file is dropped first.
+			panelInstance.GetComponentInChildren<Button>().onClick.RemoveAllListeners();
 			panelInstance.GetComponentInChildren<Button>().onClick.AddListener(delegate
 			{
 				fileChooser.setup(FileChooser.OPENSAVE.OPEN, "kmz");
@@ -401,10 +403,11 @@ public class FileImport : MonoBehaviour
 			modelNode = modelNode.SelectSingleNode("//earth:Model", xmlnsManager);
 			gps.altitudeMode = modelNode.SelectSingleNode("//earth:altitudeMode", xmlnsManager).InnerText;
 			modelNode = modelNode.SelectSingleNode("//earth:Location", xmlnsManager);
-			// A value that fails to parse sets the field to 0.
-			double.TryParse(modelNode.SelectSingleNode("//earth:longitude", xmlnsManager).InnerText, out gps.longitude);
-			double.TryParse(modelNode.SelectSingleNode("//earth:latitude", xmlnsManager).InnerText, out gps.latitude);
-			double.TryParse(modelNode.SelectSingleNode("//earth:altitude", xmlnsManager).InnerText, out gps.altitude);
+			// KML writes numbers with a dot whatever the culture. A value that fails to parse sets
+			// the field to 0.
+			double.TryParse(modelNode.SelectSingleNode("//earth:longitude", xmlnsManager).InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out gps.longitude);
+			double.TryParse(modelNode.SelectSingleNode("//earth:latitude", xmlnsManager).InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out gps.latitude);
+			double.TryParse(modelNode.SelectSingleNode("//earth:altitude", xmlnsManager).InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out gps.altitude);
 		}
 	}
 

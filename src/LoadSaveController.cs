@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using UnityEngine.UI;
 using System.IO;
 using System.Text;
+using System.Globalization;
 
 /// <summary>
 /// Saves every PlaneData under samplesContainer as one "sample" element in a GeoVis3DData XML file
@@ -197,9 +198,9 @@ public class LoadSaveController : MonoBehaviour {
         if(filePathToSave.Length <= 70) {
             bannerFileName.text = filePathToSave;
         } else {
-            // Long paths are cut to the first part plus the last two, split on backslashes. For
-            // example, "C:\a\b\c\proj\p.gvx" becomes "C:\...\proj\p.gvx".
-            string[] dirs = filePathToSave.Split('\\');
+            // Long paths are cut to the first part plus the last two, split on backslashes and
+            // slashes. For example, "C:\a\b\c\proj\p.gvx" becomes "C:\...\proj\p.gvx".
+            string[] dirs = filePathToSave.Split('\\', '/');
             int len = dirs.Length;
             bannerFileName.text = dirs[0] + "\\..." + "\\" + dirs[len-2] + "\\" + dirs[len-1];
         }
@@ -264,7 +265,7 @@ public class LoadSaveController : MonoBehaviour {
                 if(actualPath.Length <= 70) {
                     bannerFileName.text = actualPath;
                 } else {
-                    string[] dirs = actualPath.Split('\\');
+                    string[] dirs = actualPath.Split('\\', '/');
                     int len = dirs.Length;
                     bannerFileName.text = dirs[0] + "\\..." + "\\" + dirs[len-2] + "\\" + dirs[len-1];
                 }
@@ -440,9 +441,8 @@ public class LoadSaveController : MonoBehaviour {
         // must get the file name from some of its parents
         int index = currProjectText.LastIndexOf(SLASH);
         // The default name is the text between the last SLASH and the last dot. For example,
-        // "/x/proj.gvx" gives "proj". Substring needs at least three characters after the last
-        // dot.
-        if(index > -1 && currProjectText.Substring(currProjectText.LastIndexOf('.') + 1, 3) == "gvx") {
+        // "/x/proj.gvx" gives "proj".
+        if(index > -1 && currProjectText.EndsWith(".gvx")) {
             fileChooser.fileInput.text = currProjectText.Substring(index + 1,
                             currProjectText.LastIndexOf('.') - (index + 1));
         }
@@ -460,16 +460,16 @@ public class LoadSaveController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Components are joined with commas in the current number format, and parseVector3 splits them
-	/// on commas again.
+	/// Components are joined with commas, each number written with a dot whatever the culture, and
+	/// parseVector3 splits them on commas again.
 	/// </summary>
 	string printVector3(Vector3 v) {
 		string s = "";
-		s += v.x;
+		s += v.x.ToString(CultureInfo.InvariantCulture);
 		s += ",";
-		s += v.y;
+		s += v.y.ToString(CultureInfo.InvariantCulture);
 		s += ",";
-		s += v.z;
+		s += v.z.ToString(CultureInfo.InvariantCulture);
 
 		return s;
 	}
@@ -490,11 +490,11 @@ public class LoadSaveController : MonoBehaviour {
 	/// </summary>
 	string printColour(Color col) {
 		string s = "";
-		s += col.r;
+		s += col.r.ToString(CultureInfo.InvariantCulture);
 		s += ",";
-		s += col.g;
+		s += col.g.ToString(CultureInfo.InvariantCulture);
 		s += ",";
-		s += col.b;
+		s += col.b.ToString(CultureInfo.InvariantCulture);
 
 		return s;
 	}
@@ -504,13 +504,13 @@ public class LoadSaveController : MonoBehaviour {
 	/// </summary>
 	string printQuaternion(Quaternion q) {
 		string s = "";
-		s += q.x;
+		s += q.x.ToString(CultureInfo.InvariantCulture);
 		s += ",";
-		s += q.y;
+		s += q.y.ToString(CultureInfo.InvariantCulture);
 		s += ",";
-		s += q.z;
+		s += q.z.ToString(CultureInfo.InvariantCulture);
 		s += ",";
-		s += q.w;
+		s += q.w.ToString(CultureInfo.InvariantCulture);
 
 		return s;
 	}
@@ -523,9 +523,9 @@ public class LoadSaveController : MonoBehaviour {
 		// parse x:
 		string[] xyz = vStr.Split (",".ToCharArray());
 
-		float x = float.Parse(xyz[0]);
-		float y = float.Parse(xyz[1]);
-		float z = float.Parse(xyz[2]);
+		float x = float.Parse(xyz[0], CultureInfo.InvariantCulture);
+		float y = float.Parse(xyz[1], CultureInfo.InvariantCulture);
+		float z = float.Parse(xyz[2], CultureInfo.InvariantCulture);
 
 		Vector3 v = new Vector3(x, y, z);
 		return v;
@@ -534,9 +534,9 @@ public class LoadSaveController : MonoBehaviour {
 	Color parseColor(string cStr) {
 		string[] rgb = cStr.Split (",".ToCharArray());
 
-		float r = float.Parse(rgb[0]);
-		float g = float.Parse(rgb[1]);
-		float b = float.Parse(rgb[2]);
+		float r = float.Parse(rgb[0], CultureInfo.InvariantCulture);
+		float g = float.Parse(rgb[1], CultureInfo.InvariantCulture);
+		float b = float.Parse(rgb[2], CultureInfo.InvariantCulture);
 
 		Color c = new Color(r, g, b);
 		return c;
@@ -558,10 +558,10 @@ public class LoadSaveController : MonoBehaviour {
 		// parse x:
 		string[] xyzw = qStr.Split (",".ToCharArray());
 
-		float x = float.Parse(xyzw[0]);
-		float y = float.Parse(xyzw[1]);
-		float z = float.Parse(xyzw[2]);
-		float w = float.Parse(xyzw[3]);
+		float x = float.Parse(xyzw[0], CultureInfo.InvariantCulture);
+		float y = float.Parse(xyzw[1], CultureInfo.InvariantCulture);
+		float z = float.Parse(xyzw[2], CultureInfo.InvariantCulture);
+		float w = float.Parse(xyzw[3], CultureInfo.InvariantCulture);
 
 		Quaternion q = new Quaternion(x, y, z, w);
 

@@ -89,7 +89,7 @@ public class QuitButton : MonoBehaviour
         string currentName = ChangeProjectText.GetText();
         int split = currentName.LastIndexOf(SLASH);
         // Prefills only a ".gvx" name after a slash, e.g. "dir/sample.gvx" gives "sample".
-        if (split > -1 && currentName.Substring(currentName.LastIndexOf('.') + 1, 3) == "gvx")
+        if (split > -1 && currentName.EndsWith(".gvx"))
         {
             fileChooser.fileInput.text = currentName.Substring(split + 1, currentName.LastIndexOf('.') - (split + 1));
         }

@@ -76,6 +76,33 @@ public class SaveLoadTests
 		Session.Delete(folder);
 	}
 
+	// Under a culture that writes numbers with a comma, in a folder whose paths run past 70 characters.
+	[Fact]
+	public void ACommaCultureAndLongPathsSaveAndLoadAlike()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			using var s = new Session();
+			string folder = Path.Combine(s.Folder, "surveys of the northern escarpment", "second season");
+			Directory.CreateDirectory(folder);
+			s.Import(s.Site(Path.Combine("surveys of the northern escarpment", "second season", "site")));
+			s.Do("doubleclick " + Session.OnModel(0.5f, 0.5f), "wait 10", "move 1200 700",
+				"press MenuButton", "press Save", "type FileName " + Path.Combine(folder, "site.gvx"), "press OK");
+			Assert.Contains("Banner/ProjectName: \\...\\second season\\site.gvx", s.Screen());
+
+			s.Do("press MenuButton", "press Load", "type FileName " + Path.Combine(folder, "site.gvx"), "press OK", "wait 5");
+			Assert.Contains("Banner/ProjectName: \\...\\second season\\site.kmz", s.Screen());
+			Assert.Equal("POINT 30 90 True", string.Join(" ", Describe().Single().Split(' ').Take(4)));
+			Assert.Equal(0, s.Player.Exceptions);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+	}
+
 	[Fact]
 	public void QuittingWithSamplesWritesTempAndLoadPreviousReadsIt()
 	{

@@ -39,6 +39,9 @@ namespace UnityEngine.Events
 		// host: a persistent listener wired with a fixed argument, as the editor's static parameter.
 		public void AddPersistentListener<TArg>(UnityAction<TArg> call, TArg argument) => AddPersistent(call, true, argument);
 
+		// As in Unity, only the listeners added by scripts go; the editor's persistent ones stay.
+		public void RemoveAllListeners() => runtime.Clear();
+
 		// Persistent listeners first, then runtime ones, each in the order added; on a snapshot, so
 		// listeners added or removed during the call take effect from the next Invoke.
 		protected void InvokeAll(object[] args)
