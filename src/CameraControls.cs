@@ -300,7 +300,9 @@ public class CameraControls : MonoBehaviour
         if (!ready || Input.GetKey(KeyCode.LeftShift))
         {
             // Holding left Shift skips everything this frame, including the mouse-button release
-            // handling at the end.
+            // handling at the end, so it ends any drag whose release would go unseen.
+            rotating = false;
+            panning = false;
             return;
         }
 
@@ -377,7 +379,7 @@ public class CameraControls : MonoBehaviour
                 {
                     // Any UI hit under a left click blocks navigation, unless its grandparent is
                     // named "TextAnnotationMarker(Clone)".
-                    if (result.gameObject.transform.parent.parent.name != "TextAnnotationMarker(Clone)")
+                    if (result.gameObject.transform.parent?.parent?.name != "TextAnnotationMarker(Clone)")
                     {
                         overGui = true;
                         break;

@@ -59,12 +59,14 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 			RemoveSample(sbToDelete);
 		});
 
+		// Cancel drops the samples Init gathered, so no circle is taken to hold them.
 		foreach(Button b in cancelButtons){
 			b.onClick.AddListener(() => {
 				validityWarningDialog.SetActive(false);
 				notEnoughActiveSamples.SetActive(false);
 				differentFeatureTypes.SetActive(false);
 				differentSampleTypes.SetActive(false);
+				Reset();
 			});
 		}
 
@@ -106,6 +108,7 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 	{
 		// Child order decides what sampleIndices point at; an index past the end throws.
 		SampleButton[] samples = listOfSamples.GetComponentsInChildren<SampleButton>();
+		Reset();
 
 		if(usesIndices)
 		{
@@ -134,8 +137,8 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 			}
 		}
 
-		// Appends to activeSamples, trends and plunges without clearing them; the matrix and type
-		// counts grow with every sample walked here.
+		// Reset above emptied activeSamples, trends, plunges, the matrix and the type counts, so
+		// each holds the samples walked here once.
 		foreach(SampleButton sample in activeSamples)
 		{
 			UpdateMatrix(sample.rayCastPoint.transform.forward, true);
@@ -150,16 +153,16 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 	*/
 	public void Init()
 	{
-		// Throws when the list holds no SampleButton.
-		firstSample = listOfSamples.GetComponentsInChildren<SampleButton>() [0].transform.GetChild(0).GetChild(0).GetComponent<Toggle>();
+		// Null when the list holds no SampleButton; the count below then stays 0.
+		firstSample = listOfSamples.GetComponentsInChildren<SampleButton>().FirstOrDefault()?.transform.GetChild(0).GetChild(0).GetComponent<Toggle>();
 
-		// Drops the previous circle and zeroes the counters before recounting.
+		// Drops the previous circle, then zeroes the counters before recounting.
 		if(currentBFC != null)
 		{
 			SetInteractable();
 			currentBFC.GetComponent<PlaneData>().sb.DeleteBFC();
-			Reset();
 		}
+		Reset();
 
 		SampleButton[] samples = listOfSamples.GetComponentsInChildren<SampleButton>();
 
@@ -245,8 +248,9 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 		// run from zero without gaps.
 		featureTypes = new int[Enum.GetNames(typeof(FeatureType)).Length];
 		sampleTypes = new int[Enum.GetNames(typeof(Probe)).Length];
-		// trends and plunges are not cleared here.
 		activeSamples.Clear();
+		trends.Clear();
+		plunges.Clear();
 	}
 
 	/*
@@ -569,6 +573,7 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 		}
 		
 		int iterations = 0;
+		float x1 = 0.0f, x2 = 0.0f, x3 = 0.0f;
 		
 		// Coarse search over pole azimuths 5 to 355 and plunges 5 to 85 in 10-degree steps, 324
 		// candidates. The pole closest to perpendicular to every sample has the smallest sum of
@@ -592,6 +597,9 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 					best = temp;
 					besttr = tr;
 					bestpl = pl;
+					x1 = dl;
+					x2 = dm;
+					x3 = dn;
 				}
 				
 			}
@@ -604,7 +612,6 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 		iterations = 0;
 		
 		float startTr = besttr, startPl = bestpl;
-		float x1 = 0.0f, x2 = 0.0f, x3 = 0.0f;
 		// Refines within 5 degrees of the coarse best in 1-degree steps, 121 candidates, so plunge
 		// can reach 0 or 90 here.
 		for(int dtr = -5; dtr <= 5; dtr++) {
@@ -754,11 +761,11 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 		{
 			if(XM < 0)
 			{
-				BERRYRT = 180;
+				BERRYRT = 270;
 			}
 			if(XM >= 0)
 			{
-				BERRYRT = 0;
+				BERRYRT = 90;
 			}
 		}
 		return BERRYRT;

@@ -54,12 +54,12 @@ public class CreateSampleBehaviour : MonoBehaviour {
 	}
 	
     /// <summary>
-    /// Saturation is forced to 1, so every palette tone is turned fully saturated before it reaches
-    /// PlaneData. A null sample does nothing, but a non-null one must carry a PlaneData.
+    /// Saturation is raised to 1, so every palette tone but a grey is turned fully saturated before
+    /// it reaches PlaneData. A null sample does nothing, but a non-null one must carry a PlaneData.
     /// </summary>
     private static void SetFeatureType(FeatureType f, Color col, GameObject sample, Probe p) {
         HSBColor pcol = HSBColor.FromColor(col);
-        pcol.s = 1;
+        if (pcol.s > 0) pcol.s = 1;
         Color pickedCol = pcol.ToColor();
         if (sample != null) {
             sample.GetComponent<PlaneData>().SetFeatureType(f, pickedCol, p);
@@ -68,7 +68,7 @@ public class CreateSampleBehaviour : MonoBehaviour {
 
     public static void SetLabelFeatures(Color col, GameObject sample, string label, int fontSize) {
         HSBColor pcol = HSBColor.FromColor(col);
-        pcol.s = 1;
+        if (pcol.s > 0) pcol.s = 1;
         Color pickedCol = pcol.ToColor();
         if (sample != null) {
             sample.GetComponent<PlaneData>().SetLabel(pickedCol, label, fontSize);
@@ -115,7 +115,7 @@ public class CreateSampleBehaviour : MonoBehaviour {
         Color col = cols[c];
         col.a = 0.6f;
         HSBColor pcol = HSBColor.FromColor(col);
-        pcol.s = 1;
+        if (pcol.s > 0) pcol.s = 1;
         Color pickedCol = pcol.ToColor();
         SetFeatureType(FeatureType.TEXTLABEL, col, rayCast, Probe.TEXTLABEL);
         rayCast.GetComponent<PlaneData>().SetTextColour(pickedCol);

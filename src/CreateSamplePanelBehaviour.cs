@@ -128,14 +128,13 @@ public class CreateSamplePanelBehaviour : MonoBehaviour {
                 SetUrl(url);
                 PlaneData pd = rayCast.GetComponent<PlaneData>();
                 if (url != string.Empty && url != null) {
-                    // Reads the three characters after the last dot, case-sensitively. "txt" loads
-                    // as text, "wav" as audio, and anything else, "TXT" included, is decoded as an
-                    // image. Fewer than three characters after the dot throws.
-                    if (url.Substring(url.LastIndexOf('.') + 1, 3) == "txt") {
+                    // The extension decides, in any case: ".txt" loads as text, ".wav" as audio,
+                    // and anything else is decoded as an image.
+                    if (url.EndsWith(".txt", System.StringComparison.OrdinalIgnoreCase)) {
                         string htext = TextToString(url);
                         pd.SetHotspotText(htext);
                     }
-                    else if (url.Substring(url.LastIndexOf('.') + 1, 3) == "wav") {                        
+                    else if (url.EndsWith(".wav", System.StringComparison.OrdinalIgnoreCase)) {                        
                         AudioToClip(url);
                     }
                     else { 
@@ -220,7 +219,7 @@ public class CreateSamplePanelBehaviour : MonoBehaviour {
                 if (count > -1) {
                     ImageText.text = filename.Substring(count + 1);
 
-                    this.SetLabel(filename.Substring(count + 1, (filename.LastIndexOf('.') - (count + 1))));
+                    this.SetLabel(System.IO.Path.GetFileNameWithoutExtension(filename.Substring(count + 1)));
                 }
                 else {
                     ImageText.text = "Error: The file path is incorrect";
@@ -236,12 +235,14 @@ public class CreateSamplePanelBehaviour : MonoBehaviour {
                 Debug.Log("File does not exist: " + filename);
                 ImageText.text = "<No file selected>";
                 SetLabel("Hotspot");
+                url = string.Empty;
             }
             buttons[23].interactable = true;
             buttons[24].interactable = true;
         };
         fileChooser.callbackNo = delegate {
             ImageText.text = "<No file selected>";
+            url = string.Empty;
             fileChooser.gameObject.SetActive(false);
             buttons[23].interactable = true;
             buttons[24].interactable = true;
@@ -254,7 +255,7 @@ public class CreateSamplePanelBehaviour : MonoBehaviour {
 	/// </summary>
 	private static void SetFeatureType(FeatureType f, Color col, GameObject sample, Probe p) {
         HSBColor pcol = HSBColor.FromColor(col);
-        pcol.s = 1;
+        if (pcol.s > 0) pcol.s = 1;
         Color pickedCol = pcol.ToColor();
         if (sample != null) {
             if (sample.GetComponent<PlaneData>() != null) {
@@ -271,7 +272,7 @@ public class CreateSamplePanelBehaviour : MonoBehaviour {
     /// </summary>
     private static void SetFeatureHotspot(Color col, GameObject sample, string url) {
         HSBColor pcol = HSBColor.FromColor(col);
-        pcol.s = 1;
+        if (pcol.s > 0) pcol.s = 1;
         Color pickedCol = pcol.ToColor();
         string SLASH = "/";
         if (sample != null) {
@@ -281,7 +282,7 @@ public class CreateSamplePanelBehaviour : MonoBehaviour {
             // Uses the local SLASH, which hides the static field of the same name.
             int count = url.LastIndexOf(SLASH);
             if (count > -1) {
-                sample.GetComponent<PlaneData>().SetText((url.Substring(count + 1, (url.LastIndexOf('.') - (count + 1)))));
+                sample.GetComponent<PlaneData>().SetText(System.IO.Path.GetFileNameWithoutExtension(url.Substring(count + 1)));
                 if (!System.IO.File.Exists(url)) {
                         sample.GetComponent<PlaneData>().SetText("Failed to load '" + url.Substring(count + 1) + "'");                    
                 }
@@ -294,7 +295,7 @@ public class CreateSamplePanelBehaviour : MonoBehaviour {
 
     public static void SetLabelFeatures(Color col, GameObject sample, string label, int fontSize) {
         HSBColor pcol = HSBColor.FromColor(col);
-        pcol.s = 1;
+        if (pcol.s > 0) pcol.s = 1;
         Color pickedCol = pcol.ToColor();
                 
         if (sample != null) {
@@ -341,7 +342,7 @@ public class CreateSamplePanelBehaviour : MonoBehaviour {
         Color col = cols[c];
         col.a = 0.6f;
         HSBColor pcol = HSBColor.FromColor(col);
-        pcol.s = 1;
+        if (pcol.s > 0) pcol.s = 1;
         Color pickedCol = pcol.ToColor();
         SetFeatureType(FeatureType.TEXTLABEL, col, rayCast, Probe.TEXTLABEL);
         rayCast.GetComponent<PlaneData>().SetTextColour(pickedCol);
@@ -350,7 +351,7 @@ public class CreateSamplePanelBehaviour : MonoBehaviour {
     private void SetLabelColour(Color col) {
         col.a = 0.6f;
         HSBColor pcol = HSBColor.FromColor(col);
-        pcol.s = 1;
+        if (pcol.s > 0) pcol.s = 1;
         Color pickedCol = pcol.ToColor();
         SetFeatureType(FeatureType.TEXTLABEL, col, rayCast, Probe.TEXTLABEL);
         rayCast.GetComponent<PlaneData>().SetTextColour(pickedCol);

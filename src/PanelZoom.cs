@@ -14,7 +14,9 @@ public class PanelZoom : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		imageToZoom = GetComponent<Image>();
+		if (imageToZoom == null) {
+			imageToZoom = GetComponent<Image>();
+		}
 	}
 	
 	// Update is called once per frame

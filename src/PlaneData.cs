@@ -136,16 +136,16 @@ public class PlaneData : MonoBehaviour {
     /// <summary>
     /// Called when the user wants to set the colour of the plane and the SampleButton associated with it.
     ///
-    /// The plane is shown in a fully saturated version of the colour (for visibility).
+    /// The plane is shown in a fully saturated version of the colour (for visibility); a grey stays grey.
     /// </summary>
     /// <param name="col">The new colour.</param>
     public void SetColours(Color col)
     {
         colour = col;
         sb.SetColour(col);
-        // The button keeps the colour as given. The meshes get it with saturation forced to 1.
+        // The button keeps the colour as given. The meshes get it with saturation raised to 1.
         HSBColor hsb = HSBColor.FromColor(col);
-        hsb.s = 1;
+        if (hsb.s > 0) hsb.s = 1;
         Color c = hsb.ToColor();
         MeshRenderer[] mrs = GetComponentsInChildren<MeshRenderer>();
         foreach (MeshRenderer mr in mrs)
@@ -199,11 +199,15 @@ public class PlaneData : MonoBehaviour {
 
     private IEnumerator GrabAudio(string filePath)
     {
-        WWW www = new WWW("file://" + filePath);
+        using WWW www = new WWW("file://" + filePath);
         AudioClip audio = www.GetAudioClip(false, false);
-        // Polled once per frame until the clip can play.
+        // Polled once per frame until the clip can play; a file that can't be read ends the wait.
         while (!audio.isReadyToPlay)
         {
+            if (www.error != null)
+            {
+                yield break;
+            }
             yield return null;
         }
         // The clip name is only the file name, without its directory.
@@ -359,12 +363,14 @@ public class PlaneData : MonoBehaviour {
         if (!sb.GetComponent<Toggle>().isOn)
         {
 
-            // A marker whose toggle is on stays highlighted. Otherwise the stored colour is put
-            // back.
+            // A marker whose toggle is on stays highlighted. Otherwise the colour SetColours gave
+            // the meshes is put back.
+            HSBColor hsb = HSBColor.FromColor(colour);
+            if (hsb.s > 0) hsb.s = 1;
             MeshRenderer[] mrs = GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mr in mrs)
             {
-                mr.material.color = colour;
+                mr.material.color = hsb.ToColor();
             }
 
             highlighted = false;

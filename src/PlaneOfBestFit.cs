@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 using DotNetMatrix;
 using UnityEngine.UI;
 
@@ -200,7 +201,8 @@ public class PlaneOfBestFit : MonoBehaviour {
 
 	/// <summary>
 	/// Least-squares fit of the height y = a*x + b*z + c over centred points. m and v are its normal
-	/// equations. If the points projected onto XZ are collinear, m is singular.
+	/// equations. If the points projected onto XZ are collinear, m is singular and the plane is
+	/// the vertical one through them.
 	/// </summary>
 	private void CalculatePlaneOfBestFit()
     {
@@ -236,6 +238,16 @@ public class PlaneOfBestFit : MonoBehaviour {
 		// The (2,2) entry is the point count N. Because the points are centred, the x and z sums
 		// are about zero, so c comes out near zero.
 		m.SetElement(2, 2, copy.Length);
+
+		// Points whose plan positions fall on one line lie on a vertical plane, which has no height
+		// form, and m is singular. That plane's normal is level, across the line through the point
+		// farthest from the centroid in plan.
+		if (m.Determinant () == 0) {
+			Vector3 far = copy.OrderBy (q => q.x * q.x + q.z * q.z).Last ();
+			posOfPlane = average;
+			p = new Plane (new Vector3 (-far.z, 0f, far.x).normalized, posOfPlane);
+			return;
+		}
 
 		GeneralMatrix c = m.Solve (v);
 
@@ -332,15 +344,15 @@ public class PlaneOfBestFit : MonoBehaviour {
 		Vector3 lineStart = bestFitLinePosition;
 		Vector3 lineEnd = lineStart + bestFitLineDirection;
 		Vector3 cross = Vector3.Cross (toCheck - lineEnd, lineEnd - lineStart);
-		float distance = cross.magnitude / (toCheck - lineEnd).magnitude;
+		float distance = cross.magnitude / (lineEnd - lineStart).magnitude;
 		return distance;
     }
 
 
     /// <summary>
-    /// Plane distances are scaled by size/2*√2, divided by worstCaseDistance (0.1) and clamped, so
-    /// planeFit = 1 - that. lineFit grows as points move away from a line. fr is in [0,1]. A plane
-    /// ratio of 0.2 with a line ratio of 1 gives 0.8, which is Good.
+    /// Plane and line distances are both divided by size/2*√2, then by worstCaseDistance (0.1) and
+    /// clamped, so planeFit = 1 - the plane's. lineFit grows as points move away from a line. fr is
+    /// in [0,1]. A plane ratio of 0.2 with a line ratio of 1 gives 0.8, which is Good.
     /// </summary>
     private void CalculateDegreeOfFitness()
     {
@@ -357,7 +369,7 @@ public class PlaneOfBestFit : MonoBehaviour {
 
             // Calculate error for Line of best fit
             distance = CalculateDistanceFromLine(vert);
-            distance = distance / size * 0.5f * Mathf.Sqrt(2f);
+            distance /= (size * 0.5f) * Mathf.Sqrt(2f);
             distance = Mathf.Abs(distance);
             maxDistanceLine = distance > maxDistanceLine ? distance : maxDistanceLine;
         }

@@ -170,7 +170,15 @@ public class ProbeType : MonoBehaviour {
         {
             bestFitCircleController.deselectCircle();
         }
-        // Any change of probe cancels a pending circle and resets the ruler.
+        // Any change of probe cancels a pending circle and resets the ruler. A pending circle had
+        // locked every sample toggle, so they are unlocked as AbortBFC does.
+        if (BFCircleWarningDialog.activeSelf)
+        {
+            foreach (SampleButton sb in sampleList.GetComponentsInChildren<SampleButton>())
+            {
+                sb.onOffToggle.interactable = true;
+            }
+        }
         BFCircleWarningDialog.SetActive(false);
         canUpdateCircle = false;
         if (currentBFCSampleButton != null)

@@ -321,8 +321,9 @@ public class RayCaster : MonoBehaviour {
                         Hotspot();
                         break;
                 }
-                doubleClicked = false;
             }
+            // A double click seen while sampling is off is dropped, not kept for a later frame.
+            doubleClicked = false;
         }
     }
 
@@ -406,7 +407,7 @@ public class RayCaster : MonoBehaviour {
             GameObject g = Instantiate(planeOfBestFitNodePrefab, collision, Quaternion.identity) as GameObject;
             g.transform.parent = rulerController.transform;
 
-            rulerController.CalculateAndGenerate(rayCastPos);
+            rulerController.CalculateAndGenerate(collision);
         }
     }
 
@@ -510,7 +511,7 @@ public class RayCaster : MonoBehaviour {
         Vector3 interpolatedNormal = n0 * baryCenter.x + n1 * baryCenter.y + n2 * baryCenter.z;
         interpolatedNormal = interpolatedNormal.normalized;
         rayCastPos = hit.point;
-        normals.Add(hit.normal);
+        normals.Add(interpolatedNormal);
     }
 
     /// <summary>
@@ -811,23 +812,23 @@ public class RayCaster : MonoBehaviour {
         pd.SetHotspotAudioPanel(HotspotAudioPanel);
 
         string txt;
-        // The display name is the text between the last slash and the last dot:
+        // The display name is the file name after the last slash, without its extension:
         // "media/site/photo.png" gives "photo". A path without a slash, including one using only
         // backslashes, is named "Hotspot".
         int i = url.LastIndexOf(SLASH);
         if (i > -1) {
-            txt = url.Substring(i + 1, url.LastIndexOf('.') - (i + 1));
+            txt = System.IO.Path.GetFileNameWithoutExtension(url.Substring(i + 1));
         } else {
             txt = "Hotspot";
         }
 
         if (url != string.Empty && url != null && System.IO.File.Exists(url)) {
-            // Only the three characters after the last dot are compared: "txt" loads text, "wav"
-            // loads audio, and anything else is loaded as an image.
-            if (url.Substring(url.LastIndexOf('.') + 1, 3) == "txt") {
+            // The extension decides, in any case: ".txt" loads text, ".wav" loads audio, and
+            // anything else is loaded as an image.
+            if (url.EndsWith(".txt", StringComparison.OrdinalIgnoreCase)) {
                 string textString = CreateSamplePanelBehaviour.TextToString(url);
                 pd.SetHotspotText(textString);
-            } else if (url.Substring(url.LastIndexOf('.') + 1, 3) == "wav") {
+            } else if (url.EndsWith(".wav", StringComparison.OrdinalIgnoreCase)) {
                 pd.SetHotspotAudio(url);
             } else {
                 Texture2D theTex = CreateSamplePanelBehaviour.ImageToTex(url);
@@ -951,7 +952,7 @@ public class RayCaster : MonoBehaviour {
     /// <summary>
     /// Turns the L and M components into an angle in degrees. XL &gt; 0 yields −90 to 90, so
     /// negative trends are possible: XL = 1, XM = −1 gives −45 rather than 315. XL &lt; 0 adds 180:
-    /// XL = −1, XM = 1 gives 135. XL = 0 gives 180 when XM &lt; 0, otherwise 0.
+    /// XL = −1, XM = 1 gives 135. XL = 0 gives 270 when XM &lt; 0, otherwise 90.
     /// </summary>
     public float BerryRT(float XL, float XM) {
         float TREND_POLE = 0;
@@ -961,10 +962,10 @@ public class RayCaster : MonoBehaviour {
             TREND_POLE = (float)(Math.Atan(XM / XL) * MathUtils.RAD_TO_DEG);
         } else {
             if (XM < 0) {
-                TREND_POLE = 180;
+                TREND_POLE = 270;
             }
             if (XM >= 0) {
-                TREND_POLE = 0;
+                TREND_POLE = 90;
             }
         }
         return TREND_POLE;

@@ -57,13 +57,17 @@ public class RotateButtonPressed : MonoBehaviour, IPointerDownHandler, IPointerU
 	
 	/// <summary>
 	/// On release, dip and dip direction are recomputed from the plane's facing and its stereonet
-	/// point is moved to match. Requires a selected sample.
+	/// point is moved to match. Anything but a selected best-fit plane is left as it is.
 	/// </summary>
 	public void OnPointerUp (PointerEventData data) {
 		isButtonPressed = false;
 
 		//recalc values and place sample on stereonet
 		SampleButton sb = rayCaster.sbSelected;
+		// Only a selected best-fit plane was turned or moved, as in Update.
+		if(sb == null || sb.probeType != Probe.BESTFITPLANE){
+			return;
+		}
 		PlaneData p = sb.planeData;
 		Vector3 plungeDir = -p.transform.forward;
 		Vector2 s2 = PlaneData.CalculateDipDipDirection(plungeDir);

@@ -174,7 +174,8 @@ public class SampleButton : MonoBehaviour {
                 greatCircleToggle.isOn = isGreatCircleToggledOnInPanel;
 
 
-                if(isGreatCircleToggledOnInPanel) {
+                // A lineation has no great circle to count, as AddSample did not count it.
+                if(isGreatCircleToggledOnInPanel && probeType != Probe.LINEATION) {
                     ToggleGreatCircle(true);
                     if (probeType != Probe.BESTFITCIRCLE) {
                         greatCircleToggle.onValueChanged.AddListener(delegate (bool newValue) {
@@ -223,7 +224,12 @@ public class SampleButton : MonoBehaviour {
         // Makes ValueChanged skip the camera move, highlight and SelectThis for the neighbour
         // selected below. ValueChanged sets it back to true.
         changingCameraView = false;
-        SampleButtonIndexChooser.Instance.CheckHeading(planeData);
+        // A sample used by a best-fit circle is only warned of below, so its heading is left as
+        // it is.
+        bool kept = probeType != Probe.BESTFITCIRCLE && CircleOfBestFitBehaviour.activeSamples.Contains(this);
+        if (!kept) {
+            SampleButtonIndexChooser.Instance.CheckHeading(planeData);
+        }
         Debug.Log("activeSamples list: " + CircleOfBestFitBehaviour.activeSamples.Count);
         if(probeType == Probe.BESTFITCIRCLE) {
             DeleteBFC();
@@ -258,8 +264,10 @@ public class SampleButton : MonoBehaviour {
         }
 
         // change samplebutton heading status
-        int phSiblingIndex = SampleButtonIndexChooser.Instance.GetSiblingIndex(planeData);
-        transform.parent.GetChild(phSiblingIndex).GetComponent<SampleHeadingToggleController>().RemoveButton(onOffToggle.isOn);
+        if (!kept) {
+            int phSiblingIndex = SampleButtonIndexChooser.Instance.GetSiblingIndex(planeData);
+            transform.parent.GetChild(phSiblingIndex).GetComponent<SampleHeadingToggleController>().RemoveButton(onOffToggle.isOn);
+        }
 
     }
 
@@ -339,10 +347,10 @@ public class SampleButton : MonoBehaviour {
             String creationUrl = planeData.GetUrl();
             if (creationUrl != null) {
                 if (creationUrl != string.Empty) {
-                    // Compares exactly the three characters after the last dot. Anything other
-                    // than txt or wav falls through to the image branch, which runs only when a
-                    // texture exists.
-                    if (creationUrl.Substring(creationUrl.LastIndexOf('.') + 1, 3) == "txt") {
+                    // The extension decides, in any case, as when the hotspot was made. Anything
+                    // other than .txt or .wav falls through to the image branch, which runs only
+                    // when a texture exists.
+                    if (creationUrl.EndsWith(".txt", StringComparison.OrdinalIgnoreCase)) {
                         String t1 = planeData.GetHotspotText();
                         HotspotPanel = planeData.GetHotspotTextPanel();
                         HotspotPanel.GetComponent<HotspotPanelScript>().sampleButton = this;
@@ -357,7 +365,7 @@ public class SampleButton : MonoBehaviour {
                             StartCoroutine(WaitOneFrame());
                         }
                     }
-                    else if (creationUrl.Substring(creationUrl.LastIndexOf('.') + 1, 3) == "wav")
+                    else if (creationUrl.EndsWith(".wav", StringComparison.OrdinalIgnoreCase))
                     {
                         AudioClip clip = planeData.GetHotspotAudio();
                         HotspotPanel = planeData.GetHotspotAudioPanel();
@@ -1033,9 +1041,12 @@ public class SampleButton : MonoBehaviour {
         greatCircleToggle.isOn = isGreatCircleToggledOnInPanel;
 
 
+        // Init counted this circle and added the toggle's listener; the rebuilt circle is shown
+        // again without a second count, and the listener is replaced, not added twice.
         if(isGreatCircleToggledOnInPanel) {
-            ToggleGreatCircle(true);
+            stereoNetPointInstance.GetComponent<StereoNetPointBehaviour>().ToggleGreatCircle(true);
             if (probeType != Probe.BESTFITCIRCLE) {
+                greatCircleToggle.onValueChanged.RemoveAllListeners();
                 greatCircleToggle.onValueChanged.AddListener(delegate (bool newValue) {
                     ToggleGreatCircle(greatCircleToggle.isOn);
                 });
@@ -1050,6 +1061,7 @@ public class SampleButton : MonoBehaviour {
                 greatCircleToggle.interactable = false;
             } else {
                 stereoNetPointInstance.GetComponent<StereoNetPointBehaviour>().ToggleGreatCircle(false);
+                greatCircleToggle.onValueChanged.RemoveAllListeners();
                 greatCircleToggle.onValueChanged.AddListener(delegate (bool newValue) {
                     ToggleGreatCircle(greatCircleToggle.isOn);
                 });

@@ -227,6 +227,8 @@ public class SettingsMenu : MonoBehaviour {
 	}
 
 	private void RevertToDefaultControls() {
+		// A text still pending from SetKeyControlText would overwrite the one set here.
+		StopAllCoroutines ();
 		cameraController.SetToDefaultKeyControls ();
 		keyControlsText.text = "Camera key controls currently set to default";
 		settingCameraControls = false;

@@ -43,7 +43,9 @@ public class ToggleController : MonoBehaviour {
 		instance = this;
 		manualOverride = false;
 		numberOfSamples = 0;
+		numberOfSamplesDisplaying = 0;
 		numberOfSamplesAbleToBeCircles = 0;
+		numberOfSamplesAsCircle = 0;
 	}
 
 	void Start() {

@@ -34,6 +34,7 @@ public class BestFitCircleTests
 		Assert.Equal(90f, circle.GetDip(), 0);
 		Assert.Equal(0f, Mathf.Sin(circle.GetDipDirection() * Mathf.Deg2Rad), 2);
 		Assert.All(planes, p => Assert.Equal(0f, Vector3.Dot(p.transform.forward, circle.transform.forward), 2));
+		Assert.True(circle.colour.r == circle.colour.g && circle.colour.g == circle.colour.b, "the circle is grey");
 		StereoNetPointBehaviour net = circle.sb.stereoNetPointInstance.GetComponent<StereoNetPointBehaviour>();
 		Assert.True(net.greatCircle.activeSelf && circle.sb.greatCircleToggle.isOn && !circle.sb.greatCircleToggle.interactable);
 		Assert.Equal(planes.Select(p => p.sb), CircleOfBestFitBehaviour.activeSamples);
@@ -66,6 +67,29 @@ public class BestFitCircleTests
 			s.Do("press DifferentFeatureTypes/Continue", "wait 2");
 			Assert.NotNull(Circle());
 			Assert.False(s.Find("ValidityWarningDialog").activeSelf);
+
+			// Deleting the circle's only Fault is only warned of, so its heading stays.
+			s.Do("choose ProbeDropdown 0", "press SampleElement(Clone)#4", "press DeleteButton");
+			Assert.True(s.Find("DeletionWarningDialog").activeSelf);
+			Assert.True(s.Find("Fault").activeSelf);
+			Assert.Equal(1, s.Find("Fault").GetComponent<SampleHeadingToggleController>()._numChildren);
+		}
+		using (Session s = Ridge())
+		{
+			// Cancel forgets the mixed samples: with the Fault hidden, the next try is a plain circle.
+			s.Do("choose PointPlaneDropdown 3", "doubleclick " + Session.OnModel(0.5f, 0.5f), "wait 10", "move 1200 700",
+				"choose ProbeDropdown 7", "press CreateBFC", "press ContinueBFC", "press DifferentFeatureTypes/Cancel",
+				"toggle SampleElement(Clone)#4/Toggles/OnOffToggle off", "press CreateBFC", "press ContinueBFC", "wait 2");
+			Assert.False(s.Find("ValidityWarningDialog").activeSelf);
+			Assert.NotNull(Circle());
+			Assert.False(Session.Samples().Single(p => p.GetProbeType() == Probe.POINT && p.GetFeatureType() == FeatureType.FAULT).sb.onOffToggle.isOn);
+		}
+		using (Session s = new Session())
+		{
+			s.Import(s.Site());
+			s.Do("choose ProbeDropdown 7", "press CreateBFC", "press ContinueBFC");
+			Assert.True(s.Find("NotEnoughActiveSamples").activeSelf);
+			Assert.Equal(0, s.Player.Exceptions);
 		}
 		using (Session s = Ridge())
 		{
@@ -85,6 +109,11 @@ public class BestFitCircleTests
 		Assert.Equal(ProbeType.sampleTypeIndex, s.Find("ProbeDropdown").GetComponent<Dropdown>().value);
 		Assert.All(Session.Samples(), p => Assert.True(p.sb.onOffToggle.interactable));
 		Assert.Null(Circle());
+
+		// Picking another probe while the warning is open unlocks them as well.
+		s.Do("press CreateBFC", "choose ProbeDropdown 0");
+		Assert.False(s.Find("BFCircleWarningDialog").activeSelf);
+		Assert.All(Session.Samples(), p => Assert.True(p.sb.onOffToggle.interactable));
 		Assert.Equal(0, s.Player.Exceptions);
 	}
 

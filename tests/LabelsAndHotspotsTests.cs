@@ -21,7 +21,8 @@ public class LabelsAndHotspotsTests
 		s.Do("choose ProbeDropdown 6", "choose TextLabelColourDropdown 1", "choose TextLabelSizeDropdown 3",
 			"doubleclick " + Session.OnModel(0f, 0f), "wait 5");
 		Assert.False(CameraControls.keyControlsEnabled || CameraControls.mouseControlsEnabled);
-		s.Do("type LabelText fold hinge");
+		// A double click while the panel is open places nothing, then or later.
+		s.Do("doubleclick " + Session.OnModel(0.5f, 0f), "type LabelText fold hinge");
 		PlaneData pd = Session.Samples().Single();
 		Assert.Equal("fold hinge", pd.annotationLabel.text);
 		Assert.Equal(72, pd.annotationLabel.fontSize);
@@ -29,6 +30,7 @@ public class LabelsAndHotspotsTests
 		s.Do("choose TextLabelSizeDropdown 4", "press PanelOK", "wait 1");
 		Assert.Equal(144, pd.annotationLabel.fontSize);
 		Assert.Null(s.Find("CreateSamplePanel(Clone)"));
+		Assert.Single(Session.Samples());
 		Assert.True(RayCaster.readyToSample && CameraControls.keyControlsEnabled && CameraControls.mouseControlsEnabled);
 		Assert.Equal("fold hinge", pd.sb.typeText.text.Trim());
 
@@ -104,6 +106,28 @@ public class LabelsAndHotspotsTests
 		float y = content.position.y;
 		s.Do("key DownArrow 30");
 		Assert.True(content.position.y > y + 150f);
+		Assert.Equal(0, s.Player.Exceptions);
+	}
+
+	// The extension names the kind in any case, and a file may have none or a short one.
+	[Fact]
+	public void HotspotFilesAreKnownByTheirExtensionInAnyCaseAndReload()
+	{
+		using Session s = Imported();
+		string plain = Path.Combine(s.Folder, "v1.2", "notes"), upper = Path.Combine(s.Folder, "NOTES.TXT"), shortOne = Path.Combine(s.Folder, "notes.md");
+		Directory.CreateDirectory(Path.GetDirectoryName(plain));
+		foreach (string f in new[] { plain, upper, shortOne }) File.WriteAllText(f, "a line\n");
+		Hotspot(s, plain, -0.5f);
+		Hotspot(s, upper, 0f);
+		Hotspot(s, shortOne, 0.5f);
+		string[] names = { "notes", "NOTES", "notes" };
+		Assert.Equal(names, Session.Samples().Select(p => p.sb.typeText.text.Trim()));
+		s.Do("move 1200 700", "press SampleElement(Clone)#2");
+		Assert.Equal("a line\n\n", s.Find("HotspotTextPanel").GetComponent<HotspotPanelScript>().panelText.text);
+
+		s.Do("press HotspotTextPanel/Close", "press MenuButton", "press Save", "type FileName spots", "press OK",
+			"press MenuButton", "press Load", "type FileName spots.gvx", "press OK", "wait 5");
+		Assert.Equal(names, Session.Samples().Select(p => p.sb.typeText.text.Trim()));
 		Assert.Equal(0, s.Player.Exceptions);
 	}
 

@@ -80,11 +80,13 @@ public class LinesAndPlanesTests
 	public void RotateAndMoveButtonsTurnTheSelectedPlaneAndItsPoleFollows()
 	{
 		using Session s = Imported("north");
-		s.Do("choose ProbeDropdown 4");
+		// A point sample and a lineation besides the plane, with every sample shown as a circle.
+		s.Do("doubleclick " + Session.OnModel(0.8f, 0.8f), "wait 10", "choose ProbeDropdown 3", "doubleclick " + Session.OnModel(0.8f, 0.6f), "wait 10",
+			"doubleclick " + Session.OnModel(0.8f, -0.6f), "wait 10", "choose ProbeDropdown 4");
 		foreach (var (e, n) in new[] { (0.5f, 0.5f), (-0.5f, 0.5f), (-0.5f, -0.5f) })
 			s.Do("doubleclick " + Session.OnModel(e, n), "wait 10");
-		s.Do("press FinishPBF", "move 1200 700", "press SampleElement(Clone)#1", "press RotateSelected");
-		PlaneData pd = Session.Samples().Single();
+		s.Do("press FinishPBF", "move 1200 700", "toggle GreatCirclesToggle on", "press SampleElement(Clone)#2", "press RotateSelected");
+		PlaneData pd = Session.Samples().Single(p => p.GetProbeType() == Probe.BESTFITPLANE);
 		Vector2 pole = Pole(pd);
 		GameObject axis = s.Find("RotateAxis");
 		Assert.True(axis.activeSelf);
@@ -98,6 +100,42 @@ public class LinesAndPlanesTests
 		Vector3 before = pd.transform.position;
 		s.Do("press MoveY+ 30");
 		Assert.Equal(0.01f, pd.transform.position.y - before.y, 3);
+
+		// The plane's circle was counted once: the point's circle going off leaves not all as circles.
+		s.Do("toggle SampleElement(Clone)#1/Toggles/GreatCircleToggle off");
+		Assert.False(s.Find("GreatCirclesToggle").GetComponent<Toggle>().isOn);
+		// Releasing a button with the lineation selected leaves it as it was.
+		PlaneData line = Session.Samples().Single(p => p.GetProbeType() == Probe.LINEATION);
+		float plunge = line.sb.GetDip();
+		s.Do("press SampleElement(Clone)#3", "press RotateX+ 5");
+		Assert.Equal(plunge, line.sb.GetDip());
+		Assert.Equal(0, s.Player.Exceptions);
+	}
+
+	// Nodes placed as the probe places them, then fitted.
+	static void Fit(PlaneOfBestFit fit, params Vector3[] nodes)
+	{
+		foreach (Vector3 n in nodes)
+			Object.Instantiate(fit.rayCastController.planeOfBestFitNodePrefab, n, Quaternion.identity).transform.parent = fit.transform;
+		fit.CalculateAndGenerate();
+	}
+
+	[Fact]
+	public void NodesNearALineRateMixedAndNodesOnAWallFitAnUprightPlane()
+	{
+		using Session s = Imported("east");
+		s.Do("choose ProbeDropdown 4");
+		PlaneOfBestFit fit = s.Find("PlaneOfBestFitNodes").GetComponent<PlaneOfBestFit>();
+		// Level nodes 2 m apart, the third 0.1 m off their line: 0.067 m from the best line is 0.47
+		// of a tenth of the half-diagonal.
+		Fit(fit, new Vector3(-1f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(0f, 0f, 0.1f));
+		Assert.Equal("Mixed", s.Find("FitnessText").GetComponent<Text>().text);
+
+		s.Do("choose ProbeDropdown 0", "choose ProbeDropdown 4", "wait 1");
+		Fit(fit, new Vector3(0f, 0f, -1f), new Vector3(0f, 0f, 1f), new Vector3(0f, 1f, 0f));
+		Assert.Equal(1f, Mathf.Abs(fit.p.normal.x), 3);
+		s.Do("press FinishPBF");
+		Assert.Equal(90f, Session.Samples().Single().GetDip(), 0);
 		Assert.Equal(0, s.Player.Exceptions);
 	}
 

@@ -84,6 +84,12 @@ public class SamplingTests
 		Assert.Equal(30f, pd.GetDip(), 0);
 		Assert.Equal(270f, pd.GetDipDirection(), 0);
 		Assert.Equal(0, s.Player.Exceptions);
+
+		// Where the model's file gives its vertices normals, the probe follows them, not the face.
+		using Session level = new Session();
+		level.Import(level.Site(upNormals: true));
+		level.Do("choose ProbeDropdown 2", "doubleclick " + Session.OnModel(0.5f, 0f), "wait 10");
+		Assert.Equal(0f, Session.Samples().Single().GetDip(), 0);
 	}
 
 	[Fact]
@@ -182,6 +188,11 @@ public class SamplingTests
 
 		s.Do("toggle GreatCirclesToggle on");
 		Assert.True(a.sb.greatCircleToggle.isOn && b.sb.greatCircleToggle.isOn);
+
+		// A lineation has no great circle: made while all are circles, it leaves the count alone.
+		s.Do("choose ProbeDropdown 3", "doubleclick " + Session.OnModel(0.2f, 0f), "wait 10", "doubleclick " + Session.OnModel(0.7f, 0f), "wait 10",
+			"move 1200 700", "toggle SampleElement(Clone)#1/Toggles/GreatCircleToggle off");
+		Assert.False(s.Find("GreatCirclesToggle").GetComponent<Toggle>().isOn);
 		Assert.Equal(0, s.Player.Exceptions);
 	}
 

@@ -71,7 +71,8 @@ public sealed class Session : IDisposable
 	// "north" 30° north; "ridge" dips 30° west and east either side of a crest along x = 0, "fold"
 	// 30° south and north either side of a crest along y = 0. In inches, the vertices are stored moved
 	// and turned back, under nodes that move them by (100, 200, 0) and turn them a quarter about z.
-	public string Site(string name = "site", string shape = "east", bool inches = false)
+	// With upNormals the file gives every vertex a normal straight up.
+	public string Site(string name = "site", string shape = "east", bool inches = false, bool upNormals = false)
 	{
 		float t = Mathf.Tan(30f * Mathf.Deg2Rad);
 		var positions = new StringBuilder();
@@ -90,7 +91,10 @@ public sealed class Session : IDisposable
 			+ "<asset><unit meter=\"" + (inches ? "0.0254" : "1") + "\"/><up_axis>Z_UP</up_axis></asset><library_geometries><geometry id=\"g\" name=\"slope\"><mesh>"
 			+ "<source id=\"p\"><float_array id=\"pa\" count=\"27\">" + positions + "</float_array><technique_common>"
 			+ "<accessor source=\"#pa\" count=\"9\" stride=\"3\"><param name=\"X\" type=\"float\"/><param name=\"Y\" type=\"float\"/>"
-			+ "<param name=\"Z\" type=\"float\"/></accessor></technique_common></source><vertices id=\"v\"><input semantic=\"POSITION\" source=\"#p\"/></vertices>"
+			+ "<param name=\"Z\" type=\"float\"/></accessor></technique_common></source>"
+			+ (upNormals ? "<source id=\"nm\"><float_array id=\"na\" count=\"27\">" + string.Concat(System.Linq.Enumerable.Repeat("0 0 1 ", 9)) + "</float_array><technique_common>"
+				+ "<accessor source=\"#na\" count=\"9\" stride=\"3\"><param name=\"X\" type=\"float\"/><param name=\"Y\" type=\"float\"/><param name=\"Z\" type=\"float\"/></accessor></technique_common></source>" : "")
+			+ "<vertices id=\"v\"><input semantic=\"POSITION\" source=\"#p\"/>" + (upNormals ? "<input semantic=\"NORMAL\" source=\"#nm\"/>" : "") + "</vertices>"
 			+ "<triangles count=\"8\"><input semantic=\"VERTEX\" source=\"#v\" offset=\"0\"/><p>" + triangles + "</p></triangles></mesh></geometry></library_geometries>"
 			+ "<library_visual_scenes><visual_scene id=\"s\"><node id=\"n\">" + (inches ? "<translate>100 200 0</translate><node><matrix>0 -1 0 0 1 0 0 0 0 0 1 0 0 0 0 1</matrix><instance_geometry url=\"#g\"/></node>" : "<instance_geometry url=\"#g\"/>") + "</node></visual_scene></library_visual_scenes>"
 			+ "<scene><instance_visual_scene url=\"#s\"/></scene></COLLADA>";

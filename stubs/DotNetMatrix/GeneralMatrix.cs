@@ -52,6 +52,12 @@ namespace DotNetMatrix
 			return new GeneralMatrix(a.m - b.m);
 		}
 
+		/// <summary>The determinant of this square matrix: 0 when it is exactly singular.</summary>
+		public double Determinant()
+		{
+			return m.Determinant();
+		}
+
 		/// <summary>
 		/// X with this · X = B, for a square matrix: LU with partial pivoting, throwing when it is
 		/// exactly singular (a zero pivot), as happens in PlaneOfBestFit when every centred x, or
