@@ -144,9 +144,7 @@ public class PlaneData : MonoBehaviour {
         colour = col;
         sb.SetColour(col);
         // The button keeps the colour as given. The meshes get it with saturation raised to 1.
-        HSBColor hsb = HSBColor.FromColor(col);
-        if (hsb.s > 0) hsb.s = 1;
-        Color c = hsb.ToColor();
+        Color c = MeshColour(col);
         MeshRenderer[] mrs = GetComponentsInChildren<MeshRenderer>();
         foreach (MeshRenderer mr in mrs)
         {
@@ -154,6 +152,16 @@ public class PlaneData : MonoBehaviour {
             // sharing the asset keep their colour.
             mr.material.color = c;
         }
+    }
+
+    /// <summary>
+    /// The colour the meshes show: saturation raised to 1, except for a grey.
+    /// </summary>
+    private static Color MeshColour(Color col)
+    {
+        HSBColor hsb = HSBColor.FromColor(col);
+        if (hsb.s > 0) hsb.s = 1;
+        return hsb.ToColor();
     }
 
     /// <summary>
@@ -365,12 +373,10 @@ public class PlaneData : MonoBehaviour {
 
             // A marker whose toggle is on stays highlighted. Otherwise the colour SetColours gave
             // the meshes is put back.
-            HSBColor hsb = HSBColor.FromColor(colour);
-            if (hsb.s > 0) hsb.s = 1;
             MeshRenderer[] mrs = GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mr in mrs)
             {
-                mr.material.color = hsb.ToColor();
+                mr.material.color = MeshColour(colour);
             }
 
             highlighted = false;

@@ -237,7 +237,7 @@ public class SampleButton : MonoBehaviour {
         else {
             // A sample used by a best-fit circle is kept, and a warning is shown instead of
             // deleting it.
-            if (!CircleOfBestFitBehaviour.activeSamples.Contains(this)) {
+            if (!kept) {
                 if (selectingNewSample) {
                     if(transform.GetSiblingIndex() == transform.parent.childCount - (headingsCount - 1)) {
                             //SELECT PREV SAMPLE

@@ -89,11 +89,7 @@ public sealed class Session : IDisposable
 			}
 		string dae = "<?xml version=\"1.0\"?><COLLADA xmlns=\"http://www.collada.org/2005/11/COLLADASchema\" version=\"1.4.1\">"
 			+ "<asset><unit meter=\"" + (inches ? "0.0254" : "1") + "\"/><up_axis>Z_UP</up_axis></asset><library_geometries><geometry id=\"g\" name=\"slope\"><mesh>"
-			+ "<source id=\"p\"><float_array id=\"pa\" count=\"27\">" + positions + "</float_array><technique_common>"
-			+ "<accessor source=\"#pa\" count=\"9\" stride=\"3\"><param name=\"X\" type=\"float\"/><param name=\"Y\" type=\"float\"/>"
-			+ "<param name=\"Z\" type=\"float\"/></accessor></technique_common></source>"
-			+ (upNormals ? "<source id=\"nm\"><float_array id=\"na\" count=\"27\">" + string.Concat(System.Linq.Enumerable.Repeat("0 0 1 ", 9)) + "</float_array><technique_common>"
-				+ "<accessor source=\"#na\" count=\"9\" stride=\"3\"><param name=\"X\" type=\"float\"/><param name=\"Y\" type=\"float\"/><param name=\"Z\" type=\"float\"/></accessor></technique_common></source>" : "")
+			+ Source("p", positions.ToString()) + (upNormals ? Source("nm", string.Concat(System.Linq.Enumerable.Repeat("0 0 1 ", 9))) : "")
 			+ "<vertices id=\"v\"><input semantic=\"POSITION\" source=\"#p\"/>" + (upNormals ? "<input semantic=\"NORMAL\" source=\"#nm\"/>" : "") + "</vertices>"
 			+ "<triangles count=\"8\"><input semantic=\"VERTEX\" source=\"#v\" offset=\"0\"/><p>" + triangles + "</p></triangles></mesh></geometry></library_geometries>"
 			+ "<library_visual_scenes><visual_scene id=\"s\"><node id=\"n\">" + (inches ? "<translate>100 200 0</translate><node><matrix>0 -1 0 0 1 0 0 0 0 0 1 0 0 0 0 1</matrix><instance_geometry url=\"#g\"/></node>" : "<instance_geometry url=\"#g\"/>") + "</node></visual_scene></library_visual_scenes>"
@@ -110,6 +106,11 @@ public sealed class Session : IDisposable
 		}
 		return path;
 	}
+
+	// A COLLADA source of nine points, x y z each.
+	static string Source(string id, string values) => "<source id=\"" + id + "\"><float_array id=\"" + id + "a\" count=\"27\">" + values + "</float_array><technique_common>"
+		+ "<accessor source=\"#" + id + "a\" count=\"9\" stride=\"3\"><param name=\"X\" type=\"float\"/><param name=\"Y\" type=\"float\"/>"
+		+ "<param name=\"Z\" type=\"float\"/></accessor></technique_common></source>";
 
 	static void Entry(ZipArchive zip, string name, byte[] data)
 	{
