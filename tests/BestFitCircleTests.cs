@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 13: the best fit circle, its checks and its samples' deletion.
+// The best fit circle, its checks and its samples' deletion.
 public class BestFitCircleTests
 {
 	// Two samples on the ridge's west face and one on its east face: their poles lie on the vertical

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 3, 17, 18 and 19: navigating, the settings, quitting with a save, the small components.
+// Navigating, the settings, quitting with a save, the small components.
 public class CameraAndSettingsTests
 {
 	static Session Imported(string folder = null)

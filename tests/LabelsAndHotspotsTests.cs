@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 10 and 12: text labels and hotspots, with their panels.
+// Text labels and hotspots, with their panels.
 public class LabelsAndHotspotsTests
 {
 	static Session Imported()

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 7, 8, 9 and 11: lineation, plane of best fit with rotate and move, multi-line, ruler.
+// Lineation, plane of best fit with rotate and move, multi-line, ruler.
 public class LinesAndPlanesTests
 {
 	static Session Imported(string shape)

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The rules the jobs rest on, through the scripts' own static code.
+// The rules the measurements rest on, through the scripts' own static code.
 public class RuleTests
 {
 	// A downward normal is flipped up, an upward line down: either face or end gives the same reading.

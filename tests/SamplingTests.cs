@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 4, 5, 6 and 14: the point, multiple and neighbour probes, and the sample list.
+// The point, multiple and neighbour probes, and the sample list.
 public class SamplingTests
 {
 	static Session Imported(bool ridge = false)

@@ -6,7 +6,7 @@ using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 15 and 16: save, load, load previous, and export.
+// Save, load, load previous, and export.
 public class SaveLoadTests
 {
 	// Every kind of sample on the ridge: points of three probes, a lineation, a plane of best fit,

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 1, 2 and 18: the start, importing a model, quitting.
+// The start, importing a model, quitting.
 public class StartTests
 {
 	[Fact]
