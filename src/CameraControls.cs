@@ -698,7 +698,7 @@ public class CameraControls : MonoBehaviour
             float y = Input.mousePosition.y - center.y;
 
             // Calculate the angle of the cursor relevant to the image center of the stereonet
-            float trend = Mathf.Atan(x / y) * 57.29578f; //This gets us trend
+            float trend = Mathf.Atan(x / y) * Mathf.Rad2Deg; //This gets us trend
 
             // Calculate the actual trend using information about what quadrant it is in
             if (y < 0)
@@ -722,11 +722,11 @@ public class CameraControls : MonoBehaviour
             // avoids dividing by a zero sine.
             if (trend != 0 && trend != 180)
             {
-                xy = x / Mathf.Sin(trend * 0.017453292f);
+                xy = x / Mathf.Sin(trend * Mathf.Deg2Rad);
             }
             else
             {
-                xy = y / Mathf.Cos(trend * 0.017453292f);
+                xy = y / Mathf.Cos(trend * Mathf.Deg2Rad);
             }
 
             //Plunge calculation
@@ -735,7 +735,7 @@ public class CameraControls : MonoBehaviour
             // rather than its pole's. This line inverts the icon's projection: sin(pole plunge) =
             // 1 − (d/R)². At d = 0 the pole plunge is 90 and the dip is 0. At d = 0.707R the pole
             // plunge is 30 and the dip is 60. At the rim the dip is 90.
-            float plunge = Mathf.Asin(1 - Mathf.Pow((xy / stereoNetRadius), 2)) * 57.29578f;
+            float plunge = Mathf.Asin(1 - Mathf.Pow((xy / stereoNetRadius), 2)) * Mathf.Rad2Deg;
             plunge = 90 - plunge;
 
             // Display results

@@ -580,15 +580,15 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 		// squared dot products.
 		for(int tr = 5; tr <= 355; tr += 10) {
 			for(int pl = 5; pl <= 85; pl += 10) {
-				float dl = (float)(Math.Cos(tr * (3.1415926535897931/180)) * Math.Cos(pl * (3.1415926535897931/180)));
-				float dm = (float)(Math.Sin(tr * (3.1415926535897931/180)) * Math.Cos(pl * (3.1415926535897931/180)));
-				float dn = (float)Math.Sin(pl * (3.1415926535897931/180));
+				float dl = (float)(Math.Cos(tr * (Math.PI/180)) * Math.Cos(pl * (Math.PI/180)));
+				float dm = (float)(Math.Sin(tr * (Math.PI/180)) * Math.Cos(pl * (Math.PI/180)));
+				float dn = (float)Math.Sin(pl * (Math.PI/180));
 				
 				float temp = 0.0f;
 				for(int i = 0; i < n; i++) {
-					float l = (float)(Math.Cos(P[i] * (3.1415926535897931/180)) * Math.Cos(T[i] * (3.1415926535897931/180)));
-					float m = (float)(Math.Sin(P[i] * (3.1415926535897931/180)) * Math.Cos(T[i] * (3.1415926535897931/180)));
-					float nn = (float)Math.Sin(T[i] * (3.1415926535897931/180));
+					float l = (float)(Math.Cos(P[i] * (Math.PI/180)) * Math.Cos(T[i] * (Math.PI/180)));
+					float m = (float)(Math.Sin(P[i] * (Math.PI/180)) * Math.Cos(T[i] * (Math.PI/180)));
+					float nn = (float)Math.Sin(T[i] * (Math.PI/180));
 					temp += (float)Math.Pow(dl * l + dm * m + dn * nn, 2);
 					
 					iterations++;
@@ -618,15 +618,15 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 			for(int dpl = -5; dpl <= 5; dpl++) {
 				float tr = startTr + dtr;
 				float pl = startPl + dpl;
-				float dl = (float)(Math.Cos(tr * (3.1415926535897931/180)) * Math.Cos(pl * (3.1415926535897931/180)));
-				float dm = (float)(Math.Sin(tr * (3.1415926535897931/180)) * Math.Cos(pl * (3.1415926535897931/180)));
-				float dn = (float)Math.Sin(pl * (3.1415926535897931/180));
+				float dl = (float)(Math.Cos(tr * (Math.PI/180)) * Math.Cos(pl * (Math.PI/180)));
+				float dm = (float)(Math.Sin(tr * (Math.PI/180)) * Math.Cos(pl * (Math.PI/180)));
+				float dn = (float)Math.Sin(pl * (Math.PI/180));
 				
 				float temp = 0.0f;
 				for(int i = 0; i < n; i++) {
-					float l = (float)(Math.Cos(P[i] * (3.1415926535897931/180)) * Math.Cos(T[i] * (3.1415926535897931/180)));
-					float m = (float)(Math.Sin(P[i] * (3.1415926535897931/180)) * Math.Cos(T[i] * (3.1415926535897931/180)));
-					float nn = (float)Math.Sin(T[i] * (3.1415926535897931/180));
+					float l = (float)(Math.Cos(P[i] * (Math.PI/180)) * Math.Cos(T[i] * (Math.PI/180)));
+					float m = (float)(Math.Sin(P[i] * (Math.PI/180)) * Math.Cos(T[i] * (Math.PI/180)));
+					float nn = (float)Math.Sin(T[i] * (Math.PI/180));
 					temp += (float)Math.Pow(dl * l + dm * m + dn * nn, 2);
 					
 					iterations++;
