@@ -760,9 +760,9 @@ public class CameraControls : MonoBehaviour
         transform.rotation = new Quaternion(0f, 0.7f, -0.7f, 0);
         transform.localPosition = new Vector3(4.2f, 28.5f, 9f);
 
-        Vector3 toggyLerp = cam.transform.localPosition;
-        toggyLerp.z = -4f;
-        zoomLerpTarget = toggyLerp;
+        Vector3 zoomTarget = cam.transform.localPosition;
+        zoomTarget.z = -4f;
+        zoomLerpTarget = zoomTarget;
     }
 
     public void ToggleMouseOrKeyboardSensitivity(bool mouse)

@@ -484,8 +484,7 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 		}
 		
 		SampleButton[] samples = listOfSamples.GetComponentsInChildren<SampleButton>();
-		// This local list hides the static activeSamples, which stays as Reset left it.
-		List<SampleButton> activeSamples = new List<SampleButton>();
+		List<SampleButton> circleSamples = new List<SampleButton>();
 		
 		//collects all info required from the samples to help with validity checking
 		foreach(SampleButton sample in samples)
@@ -493,11 +492,11 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 			if(sample.onOffToggle.isOn && sample.probeType != Probe.BESTFITCIRCLE && sample.probeType != Probe.TEXTLABEL
 			   && sample.probeType != Probe.RULER && sample.probeType != Probe.HOTSPOT && sample.probeType != Probe.MULTILINE)
 			{
-				activeSamples.Add(sample);
+				circleSamples.Add(sample);
 			}
 		}
 
-		Vector3 dir = BerryBFCRedone(activeSamples);
+		Vector3 dir = BerryBFCRedone(circleSamples);
 
 		currentBFC = raycastController.CreateBestFitCircle(dir);
 		SampleButton sb = currentBFC.GetComponent<PlaneData>().sb;
@@ -549,22 +548,22 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 		
 		int n = samples.Count;
 
-		List<float> T = new List<float>(), P = new List<float>();
+		List<float> samplePlunges = new List<float>(), sampleTrends = new List<float>();
 		foreach (SampleButton sample in samples)
 		{
 			// switching Trend/Plunge for Dip/DipDr
 			if(sample.probeType == Probe.LINEATION)
 			{
-				T.Add(sample.GetDip());
-				P.Add(sample.GetDipDirection());
+				samplePlunges.Add(sample.GetDip());
+				sampleTrends.Add(sample.GetDipDirection());
 			}
 			else
 			{
-				T.Add(90.0f - sample.GetDip());
+				samplePlunges.Add(90.0f - sample.GetDip());
 				if(sample.GetDipDirection() > 180.0f) {
-					P.Add(sample.GetDipDirection() - 180.0f);
+					sampleTrends.Add(sample.GetDipDirection() - 180.0f);
 				} else {
-					P.Add(sample.GetDipDirection() + 180.0f);
+					sampleTrends.Add(sample.GetDipDirection() + 180.0f);
 				}
 			}
 			
@@ -584,17 +583,17 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 				float dm = (float)(Math.Sin(tr * (Math.PI/180)) * Math.Cos(pl * (Math.PI/180)));
 				float dn = (float)Math.Sin(pl * (Math.PI/180));
 				
-				float temp = 0.0f;
+				float sumOfSquares = 0.0f;
 				for(int i = 0; i < n; i++) {
-					float l = (float)(Math.Cos(P[i] * (Math.PI/180)) * Math.Cos(T[i] * (Math.PI/180)));
-					float m = (float)(Math.Sin(P[i] * (Math.PI/180)) * Math.Cos(T[i] * (Math.PI/180)));
-					float nn = (float)Math.Sin(T[i] * (Math.PI/180));
-					temp += (float)Math.Pow(dl * l + dm * m + dn * nn, 2);
+					float l = (float)(Math.Cos(sampleTrends[i] * (Math.PI/180)) * Math.Cos(samplePlunges[i] * (Math.PI/180)));
+					float m = (float)(Math.Sin(sampleTrends[i] * (Math.PI/180)) * Math.Cos(samplePlunges[i] * (Math.PI/180)));
+					float nn = (float)Math.Sin(samplePlunges[i] * (Math.PI/180));
+					sumOfSquares += (float)Math.Pow(dl * l + dm * m + dn * nn, 2);
 					
 					iterations++;
 				}
-				if(temp < best) {
-					best = temp;
+				if(sumOfSquares < best) {
+					best = sumOfSquares;
 					besttr = tr;
 					bestpl = pl;
 					x1 = dl;
@@ -622,17 +621,17 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 				float dm = (float)(Math.Sin(tr * (Math.PI/180)) * Math.Cos(pl * (Math.PI/180)));
 				float dn = (float)Math.Sin(pl * (Math.PI/180));
 				
-				float temp = 0.0f;
+				float sumOfSquares = 0.0f;
 				for(int i = 0; i < n; i++) {
-					float l = (float)(Math.Cos(P[i] * (Math.PI/180)) * Math.Cos(T[i] * (Math.PI/180)));
-					float m = (float)(Math.Sin(P[i] * (Math.PI/180)) * Math.Cos(T[i] * (Math.PI/180)));
-					float nn = (float)Math.Sin(T[i] * (Math.PI/180));
-					temp += (float)Math.Pow(dl * l + dm * m + dn * nn, 2);
+					float l = (float)(Math.Cos(sampleTrends[i] * (Math.PI/180)) * Math.Cos(samplePlunges[i] * (Math.PI/180)));
+					float m = (float)(Math.Sin(sampleTrends[i] * (Math.PI/180)) * Math.Cos(samplePlunges[i] * (Math.PI/180)));
+					float nn = (float)Math.Sin(samplePlunges[i] * (Math.PI/180));
+					sumOfSquares += (float)Math.Pow(dl * l + dm * m + dn * nn, 2);
 					
 					iterations++;
 				}
-				if(temp < best) {
-					best = temp;
+				if(sumOfSquares < best) {
+					best = sumOfSquares;
 					besttr = tr;
 					bestpl = pl;
 					x1 = dl;

@@ -215,11 +215,11 @@ public class CreateSamplePanelBehaviour : MonoBehaviour {
             if (System.IO.File.Exists(filename)) {
                 // The label is the file name without its extension: "/data/pic.png" shows
                 // "pic.png" and labels the sample "pic".
-                int count = filename.LastIndexOf(SLASH);
-                if (count > -1) {
-                    ImageText.text = filename.Substring(count + 1);
+                int slashIndex = filename.LastIndexOf(SLASH);
+                if (slashIndex > -1) {
+                    ImageText.text = filename.Substring(slashIndex + 1);
 
-                    this.SetLabel(System.IO.Path.GetFileNameWithoutExtension(filename.Substring(count + 1)));
+                    this.SetLabel(System.IO.Path.GetFileNameWithoutExtension(filename.Substring(slashIndex + 1)));
                 }
                 else {
                     ImageText.text = "Error: The file path is incorrect";
@@ -280,11 +280,11 @@ public class CreateSamplePanelBehaviour : MonoBehaviour {
             sample.GetComponent<PlaneData>().SetFeatureType(FeatureType.HOTSPOT, pickedCol, Probe.HOTSPOT);
             
             // Uses the local SLASH, which hides the static field of the same name.
-            int count = url.LastIndexOf(SLASH);
-            if (count > -1) {
-                sample.GetComponent<PlaneData>().SetText(System.IO.Path.GetFileNameWithoutExtension(url.Substring(count + 1)));
+            int slashIndex = url.LastIndexOf(SLASH);
+            if (slashIndex > -1) {
+                sample.GetComponent<PlaneData>().SetText(System.IO.Path.GetFileNameWithoutExtension(url.Substring(slashIndex + 1)));
                 if (!System.IO.File.Exists(url)) {
-                        sample.GetComponent<PlaneData>().SetText("Failed to load '" + url.Substring(count + 1) + "'");                    
+                        sample.GetComponent<PlaneData>().SetText("Failed to load '" + url.Substring(slashIndex + 1) + "'");                    
                 }
             }
             else {

@@ -9,32 +9,32 @@ public class DeleteButtonController : MonoBehaviour {
     public static SampleButton activeSample;
     public GameObject fileDialog;
     public ToggleGroup tg;    
-    private Button b;
-    private Image i;
+    private Button button;
+    private Image image;
 
     // Use this for initialization
     void Start() {
-        b = GetComponent<Button>();
-        b.onClick.AddListener(DeleteSample);
-        i = GetComponent<Image>();
+        button = GetComponent<Button>();
+        button.onClick.AddListener(DeleteSample);
+        image = GetComponent<Image>();
     }
 
     // Update is called once per frame
     void Update() {
         CheckIfAnySelected();
-		// Checking b.enabled keeps Backspace from deleting when no toggle is selected.
-		if(b.enabled && Input.GetKeyDown(KeyCode.Backspace) && !fileDialog.activeInHierarchy && CameraControls.keyControlsEnabled){
+		// Checking button.enabled keeps Backspace from deleting when no toggle is selected.
+		if(button.enabled && Input.GetKeyDown(KeyCode.Backspace) && !fileDialog.activeInHierarchy && CameraControls.keyControlsEnabled){
 			DeleteSample();
 		}
     }
 
     void CheckIfAnySelected() {
         if (tg.AnyTogglesOn()) {
-            i.enabled = true;
-            b.enabled = true;
+            image.enabled = true;
+            button.enabled = true;
         } else {            
-            i.enabled = false; 
-            b.enabled = false;           
+            image.enabled = false; 
+            button.enabled = false;           
         }
     }
     

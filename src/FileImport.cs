@@ -318,8 +318,8 @@ public class FileImport : MonoBehaviour
 		Vector3 diff = new Vector3(max.x - min.x, max.y - min.y, max.z - min.z);
 		// The scale comes from the box diagonal. For a 30×0×40 box the diagonal is 50, so scale =
 		// 50/6 ≈ 8.33 and invScale = 0.12. The diagonal shrinks to idealScale (6).
-		float initialScale = Vector3.Magnitude(diff);
-		float scale = initialScale / idealScale;
+		float diagonal = Vector3.Magnitude(diff);
+		float scale = diagonal / idealScale;
 
 		float invScale = 1 / scale;
 		rulerController.SetScale(scale);

@@ -9,9 +9,9 @@ public class GetLogicalDrivesDebug : MonoBehaviour {
 	void Start () {
 		// Cleared first so the text shows only the drives, one per line.
 		drivesText.text = string.Empty;
-		string[] s = Directory.GetLogicalDrives ();
-		foreach (string D in s) {
-			drivesText.text += D;
+		string[] drives = Directory.GetLogicalDrives ();
+		foreach (string drive in drives) {
+			drivesText.text += drive;
 			drivesText.text += '\n';
 		}
 	}

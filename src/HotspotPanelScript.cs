@@ -44,9 +44,9 @@ public class HotspotPanelScript : MonoBehaviour {
 	/// until HidePanel restores them.
 	/// </summary>
 	public void ShowPanel(){
-		foreach (HotspotPanelScript H in otherPanels) {
-			if(H.isShown == true){
-				H.HidePanel();
+		foreach (HotspotPanelScript panel in otherPanels) {
+			if(panel.isShown == true){
+				panel.HidePanel();
 			}
 		}
 

@@ -358,15 +358,15 @@ public class LoadSaveController : MonoBehaviour {
 
 				// get indices of active samples
 				int numSamples = int.Parse(currSample.SelectSingleNode ("numSamples").InnerText);
-				int[] samples = new int[numSamples];
+				int[] indices = new int[numSamples];
 				for (int i = 0; i < numSamples; i++) {
 					string currIndex = "sampleIndex" + i;
 					int index = int.Parse(currSample.SelectSingleNode (currIndex).InnerText);
-					samples[i] = index;
+					indices[i] = index;
 				}
 				// These are positions among the saved samples. ExtractActiveSamples resolves them
 				// after the frame ends.
-				CircleOfBestFitBehaviour.sampleIndices = samples;
+				CircleOfBestFitBehaviour.sampleIndices = indices;
 				CircleOfBestFitBehaviour.currentBFC = bfc;
 
 			} else {
@@ -571,9 +571,9 @@ public class LoadSaveController : MonoBehaviour {
 	/// <summary>
 	/// Builds the path from relTo to absPath, comparing parts without regard to case. For absPath
 	/// "C:\data\m.kmz" and relTo "C:\data\proj\p.gvx", it returns "..\..\m.kmz" with true. It
-	/// returns absPath with false when the first parts differ or when temp is set.
+	/// returns absPath with false when the first parts differ or when tempSave is set.
 	/// </summary>
-	public static bool MakeRelativePath(string absPath, string relTo, bool temp, out string relPath) {
+	public static bool MakeRelativePath(string absPath, string relTo, bool tempSave, out string relPath) {
 		string[] absParts = absPath.Split (Path.DirectorySeparatorChar);
 		string[] relParts = relTo.Split (Path.DirectorySeparatorChar);
 		int minLength = absParts.Length < relParts.Length ? absParts.Length : relParts.Length;
@@ -600,7 +600,7 @@ public class LoadSaveController : MonoBehaviour {
 			Debug.Log ("The path of the two files doesn't have any common base.");
 			relPath = absPath;
 			return false;
-		} else if (temp) {
+		} else if (tempSave) {
 			relPath = absPath;
 			return false;
 		}
@@ -630,26 +630,26 @@ public class LoadSaveController : MonoBehaviour {
 	/// example, "C:\data\proj\p.gvx" with "..\..\m.kmz" gives "C:\data\m.kmz".
 	/// </summary>
 	public static string ConstructAbsPath(string absPath, string relPath) {
-		string relativePath = absPath; // first set to what I  relate to
+		string basePath = absPath; // first set to what I  relate to
 		string[] relParts = relPath.Split(Path.DirectorySeparatorChar);
-		int temp = 0;
+		int upCount = 0;
 		
 		// relPath must contain at least one part that is not "..", otherwise indexing runs past
 		// the end.
-		while (relParts[temp] == "..") {
-			relativePath = Path.GetDirectoryName(relativePath);
-			temp++;
+		while (relParts[upCount] == "..") {
+			basePath = Path.GetDirectoryName(basePath);
+			upCount++;
 		}
 
 		StringBuilder sb = new StringBuilder();
 
-		for(int i=temp; i<relParts.Length; i++)
+		for(int i=upCount; i<relParts.Length; i++)
 		{
 			sb.Append (Path.DirectorySeparatorChar);
 			sb.Append (relParts[i]);
 		}
 
-		string newAbsPath = relativePath + sb.ToString();
+		string newAbsPath = basePath + sb.ToString();
 
 		return newAbsPath;
 	}

@@ -29,7 +29,7 @@ public class MultiLineController : MonoBehaviour
 
     private bool reset = true; //boolean determining whether buttons have been reset or whether the object is currently being manipulated.
 
-    private int i = 0;
+    private int nodesPlaced = 0;
 
     private int currentColour;
 
@@ -118,7 +118,7 @@ public class MultiLineController : MonoBehaviour
             
         }
 
-        i++;
+        nodesPlaced++;
     }
     
     /// <summary>
@@ -185,7 +185,7 @@ public class MultiLineController : MonoBehaviour
         // destroyed.
         Transform[] children = GetComponentsInChildren<Transform>();
 
-        i = 0;
+        nodesPlaced = 0;
         nodes = new List<Vector3>();
         numberOfNodes = 0;
         foreach (Transform child in children)

@@ -301,25 +301,25 @@ public class PlaneOfBestFit : MonoBehaviour {
 		}
 
 		GeneralMatrix m = new GeneralMatrix (3, 3);
-		GeneralMatrix ta = GeneralMatrix.Identity (3, 3).Multiply (trace);
-        GeneralMatrix add = new GeneralMatrix(3, 3);
+		GeneralMatrix traceIdentity = GeneralMatrix.Identity (3, 3).Multiply (trace);
+        GeneralMatrix scatter = new GeneralMatrix(3, 3);
 
         for (int i = 0; i < copy.Length; i++)
         {
-			add.SetElement(0, 0, add.GetElement(0, 0) + (copy[i].x * copy[i].x));
-			add.SetElement(0, 1, add.GetElement(0, 1) + (copy[i].x * copy[i].y));
-			add.SetElement(0, 2, add.GetElement(0, 2) + (copy[i].x * copy[i].z));
-			add.SetElement(1, 0, add.GetElement(1, 0) + (copy[i].y * copy[i].x));
-			add.SetElement(1, 1, add.GetElement(1, 1) + (copy[i].y * copy[i].y));
-			add.SetElement(1, 2, add.GetElement(1, 2) + (copy[i].y * copy[i].z));
-			add.SetElement(2, 0, add.GetElement(2, 0) + (copy[i].z * copy[i].x));
-			add.SetElement(2, 1, add.GetElement(2, 1) + (copy[i].z * copy[i].y));
-			add.SetElement(2, 2, add.GetElement(2, 2) + (copy[i].z * copy[i].z));
+			scatter.SetElement(0, 0, scatter.GetElement(0, 0) + (copy[i].x * copy[i].x));
+			scatter.SetElement(0, 1, scatter.GetElement(0, 1) + (copy[i].x * copy[i].y));
+			scatter.SetElement(0, 2, scatter.GetElement(0, 2) + (copy[i].x * copy[i].z));
+			scatter.SetElement(1, 0, scatter.GetElement(1, 0) + (copy[i].y * copy[i].x));
+			scatter.SetElement(1, 1, scatter.GetElement(1, 1) + (copy[i].y * copy[i].y));
+			scatter.SetElement(1, 2, scatter.GetElement(1, 2) + (copy[i].y * copy[i].z));
+			scatter.SetElement(2, 0, scatter.GetElement(2, 0) + (copy[i].z * copy[i].x));
+			scatter.SetElement(2, 1, scatter.GetElement(2, 1) + (copy[i].z * copy[i].y));
+			scatter.SetElement(2, 2, scatter.GetElement(2, 2) + (copy[i].z * copy[i].z));
 		}
 
         // m = trace*I - scatter has eigenvalues trace - λ, so the smallest one belongs to the
         // largest scatter eigenvalue, the principal direction.
-        m = ta - add;
+        m = traceIdentity - scatter;
         EigenvalueDecomposition eigenValuesAndVectors = m.Eigen();
 
 		double[] eigenValues = eigenValuesAndVectors.RealEigenvalues;
@@ -334,8 +334,8 @@ public class PlaneOfBestFit : MonoBehaviour {
 			}
 		}
 
-		Vector3 n = new Vector3((float) eigenVectors.GetElement(0, index), (float) eigenVectors.GetElement(1, index), (float) eigenVectors.GetElement(2, index));
-		bestFitLineDirection = n.normalized;
+		Vector3 direction = new Vector3((float) eigenVectors.GetElement(0, index), (float) eigenVectors.GetElement(1, index), (float) eigenVectors.GetElement(2, index));
+		bestFitLineDirection = direction.normalized;
 		bestFitLinePosition = average;
 	}
 

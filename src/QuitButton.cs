@@ -87,11 +87,11 @@ public class QuitButton : MonoBehaviour
         fileChooser.setup(FileChooser.OPENSAVE.SAVE, "gvx");
 
         string currentName = ChangeProjectText.GetText();
-        int split = currentName.LastIndexOf(SLASH);
+        int slashIndex = currentName.LastIndexOf(SLASH);
         // Prefills only a ".gvx" name after a slash, e.g. "dir/sample.gvx" gives "sample".
-        if (split > -1 && currentName.EndsWith(".gvx"))
+        if (slashIndex > -1 && currentName.EndsWith(".gvx"))
         {
-            fileChooser.fileInput.text = currentName.Substring(split + 1, currentName.LastIndexOf('.') - (split + 1));
+            fileChooser.fileInput.text = currentName.Substring(slashIndex + 1, currentName.LastIndexOf('.') - (slashIndex + 1));
         }
 
         fileChooser.callbackYes = (string filename) =>

@@ -260,10 +260,10 @@ public class RayCaster : MonoBehaviour {
     //Checks for user input and parses user controls
     private void UpdateCreateProbe() {
         if (Input.GetMouseButtonDown(0)) {
-            float timeSinceLastClick = Time.time;
+            float clickTime = Time.time;
             // readyToSample gates only the second click of a pair; the first click always records
             // its time.
-            if (timeSinceLastClick - previousClickTime < timeBetweenDoubleClick && readyToSample) {
+            if (clickTime - previousClickTime < timeBetweenDoubleClick && readyToSample) {
                 doubleClicked = true;
                 // Resetting to −1 stops a third click from pairing with the second. With clicks at
                 // 2.0 s and 2.3 s a double click fires; a click at 2.5 s then gives 2.5 − (−1) =

@@ -71,11 +71,11 @@ public class RulerController : MonoBehaviour
             // Child 0 is taken as the start point, so a child must exist whenever anchor is set.
             var child = transform.GetChild(0);
             var p = child.position;
-            var screenPos = FireRayToModel(Input.mousePosition);
+            var hitPoint = FireRayToModel(Input.mousePosition);
             // When the ray misses the model, dist and the text keep the last value.
-            if (screenPos != null)
+            if (hitPoint != null)
             {
-                var c = (Vector3)screenPos;
+                var c = (Vector3)hitPoint;
                 var d = p - c;
                 // World distance times scale gives metres; scale stays 0 until SetScale is called.
                 dist = d.magnitude * scale;
@@ -111,10 +111,10 @@ public class RulerController : MonoBehaviour
         }
         var dir = child2.transform.position - child.transform.position;
         var m = rayCastController.CreateMarker(child2.transform.position, dir.normalized, rulerVectorPrefab);
-        var scale = m.transform.localScale;
+        var graphicScale = m.transform.localScale;
         // Stretches the graphic to the segment length in world units, not metres.
-        scale.z = dir.magnitude;
-        m.GetComponentInChildren<PlaneData>().rulerVectorGraphic.transform.localScale = scale;
+        graphicScale.z = dir.magnitude;
+        m.GetComponentInChildren<PlaneData>().rulerVectorGraphic.transform.localScale = graphicScale;
         // Uses the last hovered distance, not one recomputed from the two markers.
         m.GetComponentInChildren<PlaneData>().annotationLabel.text = dist.ToString("N") + "m";
         // reposition label

@@ -250,9 +250,9 @@ public class SampleButton : MonoBehaviour {
                 }
                 // Lineations, multilines and text labels have no counted great circle, so their
                 // circle flag is always passed as false.
-                bool isUnique = !(probeType == Probe.LINEATION || probeType == Probe.MULTILINE || probeType == Probe.TEXTLABEL);
-                bool isCircleToggleOn = isUnique ? greatCircleToggle.isOn : false;
-                toggleController.RemoveSample(isUnique, isCircleToggleOn, onOffToggle.isOn);
+                bool canBeCircle = !(probeType == Probe.LINEATION || probeType == Probe.MULTILINE || probeType == Probe.TEXTLABEL);
+                bool isCircleToggleOn = canBeCircle ? greatCircleToggle.isOn : false;
+                toggleController.RemoveSample(canBeCircle, isCircleToggleOn, onOffToggle.isOn);
                 SampleOrder.instance.samples.Remove(rayCastPoint);
                 Destroy(rayCastPoint);
                 Destroy(stereoNetPointInstance);
@@ -318,19 +318,19 @@ public class SampleButton : MonoBehaviour {
         int index = transform.GetSiblingIndex();
         index --;
         if (index >= 0) {
-            Transform nextChild = transform.parent.GetChild(index);
+            Transform prevChild = transform.parent.GetChild(index);
             // The loop stops at index 1, so child 0 is never selected.
             while (index >= 1) {
-                if (nextChild.GetComponent<SampleButton>() == null) {
+                if (prevChild.GetComponent<SampleButton>() == null) {
                     print ("sample button is null");
                     index--;
-                    nextChild = transform.parent.GetChild(index);
+                    prevChild = transform.parent.GetChild(index);
                     continue;
                 }
                 else {
                     print ("found new sample");
-                    nextChild.GetComponent<Toggle>().isOn = true;
-                    nextChild.GetComponent<SampleButton>().justTurnedOn = true;
+                    prevChild.GetComponent<Toggle>().isOn = true;
+                    prevChild.GetComponent<SampleButton>().justTurnedOn = true;
                     break;
                 }
             }
@@ -351,10 +351,10 @@ public class SampleButton : MonoBehaviour {
                     // other than .txt or .wav falls through to the image branch, which runs only
                     // when a texture exists.
                     if (creationUrl.EndsWith(".txt", StringComparison.OrdinalIgnoreCase)) {
-                        String t1 = planeData.GetHotspotText();
+                        String text = planeData.GetHotspotText();
                         HotspotPanel = planeData.GetHotspotTextPanel();
                         HotspotPanel.GetComponent<HotspotPanelScript>().sampleButton = this;
-                        HotspotPanel.GetComponent<HotspotPanelScript>().panelText.text = t1;
+                        HotspotPanel.GetComponent<HotspotPanelScript>().panelText.text = text;
                         if (!HotspotPanel.GetComponent<HotspotPanelScript>().isShown) {
                             Transform content = HotspotPanel.GetComponent<HotspotPanelScript>().panelText.transform.parent;
                             content.GetComponent<RectTransform>().position = content.GetComponent<RectTransform>().position - new Vector3(0, content.GetComponent<RectTransform>().sizeDelta.y * 5, 0);
@@ -397,12 +397,12 @@ public class SampleButton : MonoBehaviour {
                         }
                     }
                     else if (planeData.GetHotspotTexture() != null) {
-                        Texture2D t1 = planeData.GetHotspotTexture();
+                        Texture2D texture = planeData.GetHotspotTexture();
                         Sprite sprite = planeData.GetHotspotSprite();
                         HotspotPanel = planeData.GetHotspotPanel();
                         HotspotPanel.GetComponent<HotspotPanelScript>().sampleButton = this;
                         HotspotPanel.GetComponent<HotspotPanelScript>().panelImage.sprite = sprite;
-                        HotspotPanel.GetComponent<HotspotPanelScript>().panelImage.rectTransform.sizeDelta = new Vector2(t1.width, t1.height);
+                        HotspotPanel.GetComponent<HotspotPanelScript>().panelImage.rectTransform.sizeDelta = new Vector2(texture.width, texture.height);
                         if (!HotspotPanel.GetComponent<HotspotPanelScript>().isShown) {
                             HotspotPanel.GetComponent<HotspotPanelScript>().ShowPanel();
                         }

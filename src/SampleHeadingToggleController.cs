@@ -187,14 +187,14 @@ public class SampleHeadingToggleController : MonoBehaviour
         }
         else
         {
-            int d;
+            int endIndex;
             if (next!=null)
             {
-                d = next.transform.GetSiblingIndex();
+                endIndex = next.transform.GetSiblingIndex();
             }
             else
             {
-                d = transform.parent.childCount;
+                endIndex = transform.parent.childCount;
             }
             if (next!=null)
             {
@@ -213,7 +213,7 @@ public class SampleHeadingToggleController : MonoBehaviour
             }
             else
             {
-                for (int i=transform.GetSiblingIndex()+1; i<d; i++)
+                for (int i=transform.GetSiblingIndex()+1; i<endIndex; i++)
                 {
                     GameObject o = transform.parent.GetChild(i).gameObject;
                     SampleButton button = o.GetComponent<SampleButton>();
@@ -239,32 +239,32 @@ public class SampleHeadingToggleController : MonoBehaviour
         int numChildren = 0;
         int numChildrenOn = 0;
 
-        int d = 0;
+        int endIndex = 0;
         // The scan ends at next, else nextHeading, else the parent's end.
         if (next!=null)
         {
-            d = next.gameObject.transform.GetSiblingIndex();
+            endIndex = next.gameObject.transform.GetSiblingIndex();
         }
         else if (nextHeading!=null)
         {
-            d = nextHeading.gameObject.transform.GetSiblingIndex();
+            endIndex = nextHeading.gameObject.transform.GetSiblingIndex();
         }
         else 
         {
-            d = gameObject.transform.parent.childCount;
+            endIndex = gameObject.transform.parent.childCount;
         }
         
         // The heading itself is at the start index but is not counted. Only objects named
         // "SampleElement(Clone)" count, and each needs its toggle at GetChild(0).GetChild(0).
-        for (int i=transform.GetSiblingIndex(); i<d; i++)
+        for (int i=transform.GetSiblingIndex(); i<endIndex; i++)
         {
             GameObject o = transform.parent.GetChild(i).gameObject;
             if (o.name == "SampleElement(Clone)")
             {
                 numChildren++;
-                bool toggle = o.transform.GetChild(0).GetChild(0).GetComponent<Toggle>().isOn;
+                bool isOn = o.transform.GetChild(0).GetChild(0).GetComponent<Toggle>().isOn;
                 
-                if (toggle)
+                if (isOn)
                 {
                     numChildrenOn++;
                 }

@@ -51,10 +51,10 @@ public class StereoNetPointBehaviour : MonoBehaviour {
 	/// Pole and great circle are shown alternately. Without a great circle, the pole is left as it
 	/// is.
 	/// </summary>
-	public void ToggleGreatCircle(bool GreatCircle) {
+	public void ToggleGreatCircle(bool showCircle) {
 		if (greatCircle != null) {
-			greatCircle.SetActive (GreatCircle);
-			point.SetActive (!GreatCircle);
+			greatCircle.SetActive (showCircle);
+			point.SetActive (!showCircle);
 		}
 	}
 		

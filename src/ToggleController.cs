@@ -89,32 +89,32 @@ public class ToggleController : MonoBehaviour {
 	/// <summary>
 	/// all samples that can be represented as circles that haven't been are represented as circles
 	/// </summary>
-	/// <param name="yes">If set to <c>true</c> yes.</param>
-	private void ShowAllAsCircles(bool yes) {
+	/// <param name="asCircles">If set to <c>true</c>, as circles.</param>
+	private void ShowAllAsCircles(bool asCircles) {
 		Debug.Log ("Greatcircle showallascircles");
 		if (!manualOverride) {
 
-			int notCircles = 0;
+			int bestFitCircles = 0;
 
 			GameObject listOfSamples = raycastController.ListOfSamples;
 			SampleButton[] stereoNetDisplayers = listOfSamples.GetComponentsInChildren<SampleButton> ();
-			// Best-fit circle samples are left alone and counted in notCircles; all others follow
-			// the master toggle.
+			// Best-fit circle samples are left alone and counted in bestFitCircles; all others
+			// follow the master toggle.
 			foreach (SampleButton sB in stereoNetDisplayers)
 				if (sB.probeType != Probe.BESTFITCIRCLE)
-					sB.greatCircleToggle.isOn = yes;
+					sB.greatCircleToggle.isOn = asCircles;
 				else
-					notCircles++;
+					bestFitCircles++;
 
-			if (!yes && notCircles > 0) 
+			if (!asCircles && bestFitCircles > 0) 
 				greatCirclesToggle.transform.GetChild (0).transform.GetChild (1).GetComponent<Image> ().gameObject.SetActive (true);
-			else if (yes) 
+			else if (asCircles) 
 				greatCirclesToggle.transform.GetChild (0).transform.GetChild (1).GetComponent<Image> ().gameObject.SetActive (false);
 			
 
 			// With 5 circle-capable samples, 2 of them best-fit circles, switching off leaves the
 			// count at 2.
-			numberOfSamplesAsCircle = yes ? numberOfSamplesAbleToBeCircles : notCircles;
+			numberOfSamplesAsCircle = asCircles ? numberOfSamplesAbleToBeCircles : bestFitCircles;
 			manualOverride = false;
 		} else
 			manualOverride = false;
