@@ -648,7 +648,7 @@ public class CameraControls : MonoBehaviour
         // only along its local z, leaves the plunge and trend unchanged.
         Vector2 plungeTrend = PlaneData.CalculatePlungeTrend(cam.transform.parent.forward);
         RayCaster.SetStatusPlungeText(plungeTrend);
-        UpdateStereoNetIcon((Vector3)plungeTrend);
+        UpdateStereoNetIcon(plungeTrend);
     }
 
     // Stereonet camera icon code

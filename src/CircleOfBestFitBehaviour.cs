@@ -352,7 +352,6 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 	*/
 	private bool CheckSampleTypes()
 	{
-		string s = string.Empty;
 		int count = 0;                              
 		bool point = false, line = false;
 		for(int i = 0; i < sampleTypes.Length; i++)
@@ -435,7 +434,6 @@ public class CircleOfBestFitBehaviour : MonoBehaviour {
 		x *= z;	  
 		y *= z;	 
 		Debug.Log("Direction: " + new Vector3(x, y, z).ToString("F5"));
-		float e = x * x * directionCosineMatrix[0, 0] + y * y * directionCosineMatrix[1, 1] + directionCosineMatrix[2, 2] + 2 * x * y * directionCosineMatrix[0, 1] + 2 * x * directionCosineMatrix[0, 2] + 2 * y * directionCosineMatrix[1, 2];
 		return new Vector3(x, y, z);
 	}
 

@@ -189,7 +189,6 @@ public class CreateSamplePanelBehaviour : MonoBehaviour {
         string text = null;
         string lineText = " ";
         if (System.IO.File.Exists(filePath)) {
-            byte[] FileData = System.IO.File.ReadAllBytes(filePath);
             using (System.IO.StreamReader reader = new System.IO.StreamReader(filePath)) {
                 while (lineText != null) {
                     lineText = reader.ReadLine();
@@ -274,12 +273,10 @@ public class CreateSamplePanelBehaviour : MonoBehaviour {
         HSBColor pcol = HSBColor.FromColor(col);
         if (pcol.s > 0) pcol.s = 1;
         Color pickedCol = pcol.ToColor();
-        string SLASH = "/";
         if (sample != null) {
             sample.GetComponent<PlaneData>().SetUrl(url);
             sample.GetComponent<PlaneData>().SetFeatureType(FeatureType.HOTSPOT, pickedCol, Probe.HOTSPOT);
             
-            // Uses the local SLASH, which hides the static field of the same name.
             int slashIndex = url.LastIndexOf(SLASH);
             if (slashIndex > -1) {
                 sample.GetComponent<PlaneData>().SetText(System.IO.Path.GetFileNameWithoutExtension(url.Substring(slashIndex + 1)));

@@ -298,7 +298,7 @@ public class FileImport : MonoBehaviour
 		foreach (MeshRenderer mr in targetRenderers)
 		{
 			mr.material.shader = legacyDiffuseShader;
-			mr.material.mainTexture = (Texture)tex;
+			mr.material.mainTexture = tex;
 
 			// These are world-space bounds, read before the model is rescaled.
 			Vector3 bounds_min = mr.bounds.min;

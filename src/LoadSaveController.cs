@@ -81,7 +81,7 @@ public class LoadSaveController : MonoBehaviour {
 		// Each PlaneData adds exactly one sample element in pdArray order, so an index into
 		// pdArray is also the position of that sample among the saved sample nodes.
 		foreach (PlaneData pd in pdArray) {
-			if (pd.GetProbeType().ToString() == "MULTILINE") {
+			if (pd.GetProbeType() == Probe.MULTILINE) {
 				// add sample node
 				int childCount = pd.transform.childCount;
 				XElement newSampleData = new XElement("sample");
@@ -111,7 +111,7 @@ public class LoadSaveController : MonoBehaviour {
 				}
 
 				samplesData.Add (newSampleData);
-			} else if (pd.GetProbeType().ToString() == "TEXTLABEL") {
+			} else if (pd.GetProbeType() == Probe.TEXTLABEL) {
 				XElement newLabelData = new XElement("sample");
 				newLabelData.Add(new XElement ("featureType", FeatureTypeUtil.ToString(FeatureType.TEXTLABEL)));
 				newLabelData.Add(new XElement ("probeType", Probe.TEXTLABEL.ToString()));
@@ -125,7 +125,7 @@ public class LoadSaveController : MonoBehaviour {
 				newLabelData.Add(new XElement ("labelText", pd.annotationLabel.text)); 
 
 				samplesData.Add (newLabelData);
-			} else if (pd.GetProbeType().ToString() == "HOTSPOT") {
+			} else if (pd.GetProbeType() == Probe.HOTSPOT) {
 				XElement newHotspotData = new XElement("sample");
 				newHotspotData.Add(new XElement ("featureType", FeatureTypeUtil.ToString(FeatureType.HOTSPOT)));
 				newHotspotData.Add(new XElement ("probeType", Probe.HOTSPOT.ToString()));
@@ -137,7 +137,7 @@ public class LoadSaveController : MonoBehaviour {
 				newHotspotData.Add(new XElement ("url", pd.GetUrl()));
 
 				samplesData.Add (newHotspotData);
-			} else if (pd.GetProbeType().ToString() == "BESTFITCIRCLE") {
+			} else if (pd.GetProbeType() == Probe.BESTFITCIRCLE) {
 				XElement newBfcData = new XElement("sample");
 				newBfcData.Add(new XElement ("featureType", FeatureTypeUtil.ToString(FeatureType.BESTFITCIRCLE)));
 				newBfcData.Add(new XElement ("probeType", Probe.BESTFITCIRCLE.ToString()));
@@ -389,7 +389,7 @@ public class LoadSaveController : MonoBehaviour {
 				marker.GetComponent<PlaneData>().Init();
 				marker.GetComponent<PlaneData>().SetRayCaster(rayCaster);
 
-				// fixing but with onoff and circleStatus
+				// Each status is read only where the file holds it.
 				if (currSample.SelectSingleNode ("onOffStatus") != null) {
 					marker.GetComponent<PlaneData>().sb.onOffToggle.isOn = parseBoolean (currSample.SelectSingleNode ("onOffStatus").InnerText);
 				}
@@ -520,7 +520,6 @@ public class LoadSaveController : MonoBehaviour {
 	/// fields are ignored.
 	/// </summary>
 	Vector3 parseVector3(string vStr) {
-		// parse x:
 		string[] xyz = vStr.Split (",".ToCharArray());
 
 		float x = float.Parse(xyz[0], CultureInfo.InvariantCulture);
@@ -555,7 +554,6 @@ public class LoadSaveController : MonoBehaviour {
 	}
 
 	Quaternion parseQuaternion(string qStr) {
-		// parse x:
 		string[] xyzw = qStr.Split (",".ToCharArray());
 
 		float x = float.Parse(xyzw[0], CultureInfo.InvariantCulture);

@@ -23,7 +23,7 @@ public class PanelZoom : MonoBehaviour {
 	void Update () {
 		if (Input.GetAxis("Mouse ScrollWheel") != 0)
 		{
-			Zoom(Input.GetAxis("Mouse ScrollWheel") * 1f);
+			Zoom(Input.GetAxis("Mouse ScrollWheel"));
 		}
 		
 		// Held keys zoom 0.05 per frame, so key zoom speed depends on frame rate; zoom in wins
@@ -46,8 +46,6 @@ public class PanelZoom : MonoBehaviour {
 	/// Adds increment to the scale and clamps it to 0.1–5; for example 4.98 + 0.05 gives 5.
 	/// </summary>
 	void Zoom(float increment){
-		float oldScale = currentScale;
-		Vector3 oldPos = transform.TransformPoint(imageToZoom.rectTransform.position);
 		currentScale += increment;
 		
 		if (currentScale >= maxScale) {
@@ -57,8 +55,6 @@ public class PanelZoom : MonoBehaviour {
 		}
 		
 		imageToZoom.rectTransform.localScale = new Vector2(currentScale,currentScale);
-		
-		Vector3 newPos = transform.TransformPoint(imageToZoom.rectTransform.position);
 	}
 	
 	

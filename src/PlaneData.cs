@@ -88,7 +88,6 @@ public class PlaneData : MonoBehaviour {
             sb.textLabel = t;
             sb.SetLabel(t);
             sb.SetNameAndType(t);
-            RectTransform image = annotationLabel.gameObject.GetComponent<RectTransform>();
         }
         else if(p == Probe.HOTSPOT) //else it is the same as a text label but the name of the plane is the text label.
         {

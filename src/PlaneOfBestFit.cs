@@ -300,7 +300,6 @@ public class PlaneOfBestFit : MonoBehaviour {
 			trace += copy[i].z * copy[i].z;
 		}
 
-		GeneralMatrix m = new GeneralMatrix (3, 3);
 		GeneralMatrix traceIdentity = GeneralMatrix.Identity (3, 3).Multiply (trace);
         GeneralMatrix scatter = new GeneralMatrix(3, 3);
 
@@ -319,7 +318,7 @@ public class PlaneOfBestFit : MonoBehaviour {
 
         // m = trace*I - scatter has eigenvalues trace - λ, so the smallest one belongs to the
         // largest scatter eigenvalue, the principal direction.
-        m = traceIdentity - scatter;
+        GeneralMatrix m = traceIdentity - scatter;
         EigenvalueDecomposition eigenValuesAndVectors = m.Eigen();
 
 		double[] eigenValues = eigenValuesAndVectors.RealEigenvalues;

@@ -138,10 +138,10 @@ public class RayCaster : MonoBehaviour {
                     continue;
                 tCount++;
                 int tsize = Profiler.GetRuntimeMemorySize(T);
-                Debug.Log("Texture: " + T.name + " : hideFlags: " + T.hideFlags + ": Memory: " + ((float)tsize/1000000f));
+                Debug.Log("Texture: " + T.name + " : hideFlags: " + T.hideFlags + ": Memory: " + (tsize/1000000f));
                 totalSize += tsize;
             }
-            Debug.Log("Total: " + ((float)totalSize / 1000000f));
+            Debug.Log("Total: " + (totalSize / 1000000f));
         }
         // Returning here means clicks and hovers over a visible overlay panel never place samples
         // or update the hover readout. The debug key above still works.

@@ -746,8 +746,7 @@ public class SampleButton : MonoBehaviour {
         }
         else
         {
-            _type = f;
-            nameText.text = string.Empty + FeatureTypeUtil.ToString(_type);
+            nameText.text = FeatureTypeUtil.ToString(_type);
         }
     }
 
@@ -862,8 +861,7 @@ public class SampleButton : MonoBehaviour {
     /// Leaves defaultColour untouched so RevertToDefaultColour can restore it.
     /// </summary>
     public void SetTemporaryColour(Color col) {
-        Color newCol = col;
-        newCol = 0.8f*newCol ;
+        Color newCol = 0.8f*col;
         newCol.a = 1;
         dipText.color = newCol;
         dipDirectionText.color = newCol;
@@ -894,7 +892,7 @@ public class SampleButton : MonoBehaviour {
     /// name, for example "FAULT".
     /// </summary>
     public string GetType() {
-        return string.Empty + _type;
+        return _type.ToString();
     }
 
     public void ValueChanged(bool value) {
