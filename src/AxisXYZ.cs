@@ -7,7 +7,7 @@ public class AxisXYZ: MonoBehaviour {
 		transform.LookAt(target);
 		// Rotation is reset after LookAt, so the gizmo stays aligned with world axes whatever the
 		// target.
-		gameObject.transform.rotation= Quaternion.Euler(0,0,0);
+		gameObject.transform.rotation= Quaternion.identity;
 	}
 
 	static void CreateLineMaterial() {

@@ -51,7 +51,7 @@ public class LoadSaveController : MonoBehaviour {
 	/// </summary>
 	public void SaveToFile(string filePathToSave) {
 		// reset to "New Sample" type to avoid saving "Multiline" and having problems when importing back
-		if (ProbeType.sampleTypeIndex == 7) {
+		if (ProbeType.sampleTypeIndex == (int)Probe.BESTFITCIRCLE) {
 			probeDropdown.value = 0;
 		}
 
@@ -213,7 +213,7 @@ public class LoadSaveController : MonoBehaviour {
 	/// </summary>
 	void LoadFromFile(string filePathToLoad, bool changeBanner) {
 		// reset to "New Sample" type to avoid having problems when importing from a file with "Multiline" or "BestFitCircles"
-		if (ProbeType.sampleTypeIndex == 7) {
+		if (ProbeType.sampleTypeIndex == (int)Probe.BESTFITCIRCLE) {
 			probeDropdown.value = 0;
 		}
 
@@ -351,7 +351,7 @@ public class LoadSaveController : MonoBehaviour {
 				Quaternion quat = parseQuaternion(currSample.SelectSingleNode ("rot").InnerText);
 				Color c = parseColor (currSample.SelectSingleNode ("colour").InnerText);
 
-				GameObject bfc = rayCaster.CreateCompletedBestFitCircle(new Vector3(0, 0, 0), quat, c);
+				GameObject bfc = rayCaster.CreateCompletedBestFitCircle(Vector3.zero, quat, c);
 				bfc.GetComponent<PlaneData>().Init();
 				bfc.GetComponent<PlaneData>().SetRayCaster(rayCaster);
 				bfc.GetComponent<PlaneData>().sb.onOffToggle.isOn = parseBoolean (currSample.SelectSingleNode ("onOffStatus").InnerText);				

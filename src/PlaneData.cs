@@ -290,7 +290,7 @@ public class PlaneData : MonoBehaviour {
 		// position.
 		sampleElementClone.transform.SetParent (ListOfSamples.transform,false);
 
-        sampleElementClone.GetComponent<RectTransform>().localScale = new Vector3(1.0f, 1.0f, 1.0f); //not sure why, but corrected the scaling issue
+        sampleElementClone.GetComponent<RectTransform>().localScale = Vector3.one; //not sure why, but corrected the scaling issue
 
         sb = sampleElementClone.GetComponent<SampleButton>();
         sb.stereoNetContainer = stereoNetContainer;

@@ -24,8 +24,8 @@ public class PlaneOfBestFit : MonoBehaviour {
 	private Vector3 bestFitLinePosition;
 	private Vector3 bestFitLineDirection;
 
-    private Color red = new Color(1f, 0f, 0f);
-    private Color green = new Color(0f, 1f, 0f);
+    private Color red = Color.red;
+    private Color green = Color.green;
     private Color yellow = new Color(0.7f, 0.7f, 0f);
 
     private bool reset = true;

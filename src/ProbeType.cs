@@ -132,7 +132,7 @@ public class ProbeType : MonoBehaviour {
         }
         bestFitCircleController.SetInteractable(false);
         // Makes BESTFITCIRCLE the index to return to.
-        sampleTypeIndex = 7;
+        sampleTypeIndex = (int)Probe.BESTFITCIRCLE;
     }
 
     void AbortBFC()

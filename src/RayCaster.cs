@@ -301,7 +301,7 @@ public class RayCaster : MonoBehaviour {
                         if (val == 9) {
                             ft = FeatureType.OTHER;
                         } else {
-                            ft = (FeatureType)(val + 8);
+                            ft = (FeatureType)(val + (int)FeatureType.INTERSECTION);
                         }
                         LineationRay();
                         break;
@@ -553,7 +553,7 @@ public class RayCaster : MonoBehaviour {
             if (LineationDropdown.value == 9) {
                 pd.SetFeatureType(FeatureType.OTHER);
             } else {
-                pd.SetFeatureType((FeatureType)(LineationDropdown.value + 8));
+                pd.SetFeatureType((FeatureType)(LineationDropdown.value + (int)FeatureType.INTERSECTION));
             }
         }
         pd.stereoNetContainer = stereoNetContainer;
@@ -600,7 +600,7 @@ public class RayCaster : MonoBehaviour {
     /// <param name="normal">Normal.</param>
     public GameObject CreateBestFitCircle(Vector3 normal) {
         Quaternion rotation = Quaternion.FromToRotation(Vector3.forward, normal);
-        GameObject g = Instantiate(bestFitCirclePrefab, new Vector3(0, 0, 0), rotation) as GameObject;
+        GameObject g = Instantiate(bestFitCirclePrefab, Vector3.zero, rotation) as GameObject;
         PlaneData pd = g.GetComponent<PlaneData>();
         pd.SetProbeType(Probe.BESTFITCIRCLE);
         pd.SetRayCaster(this);
@@ -626,7 +626,7 @@ public class RayCaster : MonoBehaviour {
         foreach (Vector3 n in normalsInput) {
             Vector3[] dirs = { Vector3.forward, -Vector3.forward, Vector3.right, -Vector3.right, Vector3.up, -Vector3.up };
             Quaternion rotation = Quaternion.FromToRotation(Vector3.forward, n);
-            GameObject g = Instantiate(bestFitCirclePrefab, new Vector3(0, 0, 0), rotation) as GameObject;
+            GameObject g = Instantiate(bestFitCirclePrefab, Vector3.zero, rotation) as GameObject;
             PlaneData pd = g.GetComponent<PlaneData>();
             pd.SetProbeType(Probe.BESTFITCIRCLE);
             pd.SetRayCaster(this);

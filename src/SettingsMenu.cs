@@ -72,7 +72,7 @@ public class SettingsMenu : MonoBehaviour {
 		// controlsString, in the same order.
 		changeCameraControlsButton.onClick.AddListener(delegate {
 			settingCameraControls = true;
-			keyCodes = new KeyCode[12];
+			keyCodes = new KeyCode[controlsString.Length];
 			keysSet = 0;
 			SetCameraControls (KeyCode.LeftShift, true); });
 
@@ -191,7 +191,7 @@ public class SettingsMenu : MonoBehaviour {
 					keyCodes [keysSet] = key;
 					keysSet++;
 
-					if (keysSet < 12)
+					if (keysSet < controlsString.Length)
 						message = keyControlsText.text = "Please press key for " + controlsString [keysSet];
 					else {
 					
@@ -208,7 +208,7 @@ public class SettingsMenu : MonoBehaviour {
 			}
 
 			// Capture stays armed until all 12 keys are set; after the twelfth it stays off.
-			if (keysSet < 12)
+			if (keysSet < controlsString.Length)
 				settingCameraControls = true;
 
 		} else {
@@ -245,10 +245,10 @@ public class SettingsMenu : MonoBehaviour {
 	/// and top-row digits get the same label, and unlisted keys use their KeyCode name.
 	/// </summary>
 	public void SetInstructionsText(KeyCode[] kCode) {
-		if (kCode.Length == 12) {
-			string[] keys = new string[12];
+		if (kCode.Length == controlsString.Length) {
+			string[] keys = new string[controlsString.Length];
 
-			for (int i = 0; i < 12; i++) {
+			for (int i = 0; i < controlsString.Length; i++) {
 				
 				switch (kCode [i]) {
 				case KeyCode.Keypad0:
